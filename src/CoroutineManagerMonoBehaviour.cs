@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 携程管理器）
+/// </summary>
+internal class CoroutineManagerMonoBehaviour : MonoBehaviour
+{
+}

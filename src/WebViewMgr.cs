@@ -1,0 +1,66 @@
+using Telvarel.ULiteWebView;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class WebViewMgr : MonoBehaviour
+{
+    ULiteWebView WebView;
+
+    public static WebViewMgr Instance { get; private set; }
+
+    private void Awake()
+    {
+        Instance = this;
+        // WebView is assigned only when the child is created here. If a WebViewGo child already
+        // exists, every method below does nothing.
+        if (transform.Find("WebViewGo")==null )
+        {
+            GameObject go = new GameObject("WebViewGo");
+            go.transform.SetParent(transform);
+            WebView = go.AddComponent<ULiteWebView>();
+        }     
+    }
+    /// <summary>
+    /// url 需要以http开头
+    /// </summary>
+    /// <param name="url"></param>
+    public void OpenWebUrl(string url)
+    {
+        if (WebView != null)
+        {
+            // The view is shown before the page is loaded.
+            WebView.Show();
+            WebView.LoadUrl(url);
+        }
+
+    }
+
+
+    public void CallJS(string funName,string msg)
+    {
+        if (WebView != null)
+        {
+            WebView.CallJS(funName, msg);
+        }
+
+    }
+    public void CloseWeb(string strType)
+    {
+        if (WebView != null)
+        {
+            WebView.Close(strType);
+        }
+
+    }
+    public void SetWebView(int top,int bottom,int left,int right)
+    {
+        if (WebView != null)
+        {
+            // Arguments go through in top, bottom, left, right order.
+            WebView.SetWebView( top, bottom, left,right);
+        }
+
+    }
+
+
+}
