@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using LuaFramework;
-using Function.basic;
 using UnityEngine;
 using Cyratra;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using DG.Tweening;
-using Script.WindowUI;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.U2D;

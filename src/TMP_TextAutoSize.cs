@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Ming.Tool;
 
 /// <summary>
 /// Keeps the RectTransform at the text's preferred width and/or height, in edit mode too.

@@ -3,13 +3,10 @@ using UnityEngine.UI;
 using Random = UnityEngine.Random;
 using System;
 using UnityEngine.SceneManagement;
-using Ming.Func;
 using LitJson;
 using DG.Tweening;
-using Ming.Extend;
 using System.Xml.Serialization;
 using UnityEngine.Events;
-using Ming.Tool;
 
 /// <summary>
 /// Tester panel that edits channel code, server and package mode, and applies all three together

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Ming.Tool;
 
 /// <summary>
 /// 请在TMP内添加3个图片处理后的数字图片，

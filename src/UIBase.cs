@@ -72,4 +72,42 @@ public abstract class UIBase : MonoBehaviour
     protected abstract void OnCreate(object param1);
     protected abstract void OnShow(object param1);
 
+    /// <summary>
+    /// Set by WindowManager.ShowWindow; a window closes through its panelName.
+    /// </summary>
+    [NonSerialized] public string panelName;
+    [NonSerialized] public int layerIndex;
+    [NonSerialized] public bool isESC;
+    [NonSerialized] public object Parameter;
+    [NonSerialized] public DestroyData destroyData;
+    public UITouchType touchType = UITouchType.UITouch;
+
+    /// <summary>
+    /// Create and Show with the window's Parameter, so OnCreate and OnShow receive it.
+    /// </summary>
+    public void ResolveParameter()
+    {
+        Create(Parameter);
+    }
+
+    public void Show()
+    {
+        Show(Parameter);
+    }
+
+    /// <summary>
+    /// The prefab DestroyWindow unloads for a window that is not cached.
+    /// </summary>
+    public class DestroyData
+    {
+        public string dirPath;
+        public string prefabName;
+
+        public DestroyData(string dirPath, string prefabName)
+        {
+            this.dirPath = dirPath;
+            this.prefabName = prefabName;
+        }
+    }
+
 }

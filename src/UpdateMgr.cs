@@ -101,6 +101,7 @@ public class UpdateMgr : MonoBehaviour
     }
 
 	public void UpdateVersion() {
+		EventDispatcher.Dispatch("START_UPDATE_INIT");
 	}
 
     private void OnLuaComplete(object data)
@@ -111,6 +112,8 @@ public class UpdateMgr : MonoBehaviour
             // numeric.
             int counts = int.Parse((data as LuaInterface.LuaTable).GetStringField("1"));
             Debuger.GreenLog("[LUA脚本]加载完毕");
+            // ResMgr's preload adds three steps (AbPathInfo, CensorWords, SceneConfig) after these.
+            SetProgressMax(counts + 3);
             EventDispatcher.Dispatch("START_LOAD_ASSET", counts);
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -7,6 +8,26 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class WindowManager : BaseComponent<WindowManager>
 {
+    protected override void Awake()
+    {
+        base.Awake();
+        EventCenterManager.Instance.AddListener(GameConstManager.EventConfig.CloseWindows, OnCloseWindows);
+    }
+
+    /// <summary>
+    /// Hides every open window of that name; one that is not cached is released and destroyed.
+    /// </summary>
+    void OnCloseWindows(object winName)
+    {
+        foreach (UIBase win in LayerManager.OpenWindows((string)winName))
+        {
+            win.GetComponent<CanvasGroup>().DOKill();
+            win.CacheGameobject.SetActive(false);
+            if (win.destroyData == null) continue;
+            DestroyWindow(win);
+            Destroy(win.CacheGameobject);
+        }
+    }
 
     /// <summary>
     /// 显示窗口
@@ -50,7 +71,7 @@ public class WindowManager : BaseComponent<WindowManager>
             obj = goSurface.GetComponent<UIBase>();
             // A prefab without a UIBase gets a plain one, so every opened window can be found and
             // closed the same way.
-            if (obj == null) obj = goSurface.AddComponent<UIBase>();
+            if (obj == null) obj = goSurface.AddComponent<UIModule>();
             obj.panelName = name;
             obj.layerIndex = layer;
             obj.isESC = stConfig.isESC;
@@ -164,6 +185,7 @@ public class WindowManager : BaseComponent<WindowManager>
     {
         // Skipped before InputManager is initialised, as can happen during early scene changes.
         if (!InputManager.Instance.IsInit) return;
+        foreach (UIBase win in LayerManager.OpenWindows()) CloseWindow(win.panelName);
         InputManager.Instance.SetUITouch(UITouchType.NoTouch);
     }
 
@@ -179,13 +201,14 @@ public class WindowManager : BaseComponent<WindowManager>
     
     
     
-    public void ShowDialog(string tips, Action right, Action left, string rightBtn, string leftBtn, bool isTime)
+    public void ShowDialog(string tips, Action right = null, Action left = null, string rightBtn = null, string leftBtn = null, bool isTime = false)
     {
+        ShowWindow("DialogUI", GameConstManager.LayerIndex.UI, new object[] { tips, right, left, rightBtn, leftBtn });
     }
     
-    public void ShowWaringDialog(string tips, Action right, Action left, string rightBtn, string leftBtn, bool isTime)
+    public void ShowWaringDialog(string tips, Action right = null, Action left = null, string rightBtn = null, string leftBtn = null, bool isTime = false)
     {
-        
+        ShowDialog(tips, right, left, rightBtn, leftBtn, isTime);
     }
     
     
@@ -196,7 +219,14 @@ public class WindowManager : BaseComponent<WindowManager>
     /// <param name="time">显示时间</param>
     public void ShowTips(string text, float time = 1.5f)
     {
+        ShowWindow("DialogUI", GameConstManager.LayerIndex.UI, new object[] { text, null, null, null, null });
+        StartCoroutine(CloseTips(time));
+    }
 
+    IEnumerator CloseTips(float time)
+    {
+        yield return new WaitForSeconds(time);
+        CloseWindow("DialogUI");
     }
 
 

@@ -1,4 +1,4 @@
-public class ZaldelinSDKInfo
+public class ChannelInfo
 {
     // 正式服AppID
     public const string AppID = "YOUR_WECHAT_APP_ID";

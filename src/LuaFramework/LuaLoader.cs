@@ -18,7 +18,7 @@ namespace LuaFramework
 
         public void AddBundle(string bundleName)
         {
-            string fileName = Util.DataPath + bundleName.ToLower();
+            string fileName = GameSetting.DataPath + bundleName.ToLower();
             if (File.Exists(fileName))
             {
                 AssetBundle bundle = AssetBundle.LoadFromMemory(File.ReadAllBytes(fileName));
@@ -240,7 +240,7 @@ namespace LuaFramework
 
         }
 
-        private ResourceManager m_resMgr;
+        private ResMgr m_resMgr;
 
         private System.Action luaBundleCallback;
 

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Added by initialize; nothing calls its members.
+/// </summary>
+public class AsyncImageDownload : MonoBehaviour
+{
+}

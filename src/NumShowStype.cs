@@ -1,0 +1,7 @@
+/// <summary>
+/// How a loading progress value is shown.
+/// </summary>
+public enum NumShowStype
+{
+    PRECENT,
+}
