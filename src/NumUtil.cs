@@ -94,11 +94,11 @@ public class NumUtil
         if (num < million)
         {
 
-            return (num / thousand) + "." + ((num % thousand) / (thousand / 100)) + "k";
+            return (num / thousand) + "." + ((num % thousand) / (thousand / 100)).ToString("00") + "k";
 
         }
 
-        return (num / million) + "." + ((num % million) / (million / 100)) + "m";
+        return (num / million) + "." + ((num % million) / (million / 100)).ToString("00") + "m";
 
     }
 

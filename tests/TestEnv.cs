@@ -34,6 +34,7 @@ public static class TestEnv
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         PlayerPrefs.Reload();
         AndroidJavaObject.Reset();
+        io.openinstall.unity.OpenInstall.Reset();
         return data;
     }
 
@@ -44,9 +45,18 @@ public static class TestEnv
         return Player.Program.LayOutBootScene(serverUrl, settings);
     }
 
-    /// <summary>Steps frames until the condition holds; fails the test when it never does.</summary>
-    public static void Until(Func<bool> condition, string what, int maxFrames = 600)
+    /// <summary>
+    /// Steps frames (1/30 s each, about real time, since file and HTTP reads run on other threads)
+    /// until the condition holds; fails the test when it does not within the given seconds.
+    /// </summary>
+    public static void Until(Func<bool> condition, string what, float seconds = 15)
     {
-        if (!Engine.RunUntil(condition, maxFrames)) throw new Xunit.Sdk.XunitException("never happened: " + what);
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) throw new Xunit.Sdk.XunitException("never happened: " + what);
+            Engine.Step(1f / 30);
+            System.Threading.Thread.Sleep(1);
+        }
     }
 }

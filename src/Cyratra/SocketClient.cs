@@ -263,7 +263,6 @@ namespace Cyratra
                 }
                 Thread.Sleep(1);
             }
-            client = null;
             _thread = null;
             ThreadFlag = false;
             if (ParaSocket.instance != null)

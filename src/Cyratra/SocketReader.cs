@@ -86,7 +86,7 @@ namespace Cyratra
                 }
                 if (buffer_read.Length < tarLen)
                 {
-                    int remain = len_read - buffer_read.Length;
+                    int remain = tarLen - buffer_read.Length;
                     len_read = remain;
                     is_loop_end = true;
                     return;

@@ -24,9 +24,10 @@ namespace UnityEngine
             Answers.Clear();
         }
 
+        // Answers nothing, but a Func in Answers runs, so a test can make the Java side throw.
         public void Call(string methodName, params object[] args)
         {
-            Calls.Add((ClassName, methodName, args));
+            Answer<object>(methodName, args);
         }
 
         public T Call<T>(string methodName, params object[] args)
