@@ -41,7 +41,6 @@ namespace UnityEngine.Networking
 
         public bool isDone => transfer != null && transfer.done;
         public string error => isDone ? transfer.error : null;
-        public long responseCode => isDone ? transfer.code : 0;
         public float downloadProgress => transfer == null ? 0 : transfer.Progress;
 
         public void Dispose()

@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 
         public int currentVertCount => verts.Count;
         public void Clear() { verts.Clear(); indices.Clear(); }
-        public void AddVert(UIVertex v) => verts.Add(v);
         public void AddTriangle(int a, int b, int c) => indices.AddRange(new[] { a, b, c });
         public void PopulateUIVertex(ref UIVertex vertex, int i) => vertex = verts[i];
         public void SetUIVertex(UIVertex vertex, int i) => verts[i] = vertex;

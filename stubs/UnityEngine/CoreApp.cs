@@ -14,7 +14,7 @@ namespace UnityEngine
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
     public enum LogType { Error, Assert, Warning, Log, Exception }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class Application
     {
@@ -25,8 +25,6 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0.0";
         public static bool runInBackground { get; set; }
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
-        public static bool isEditor => false;
         public static string streamingAssetsPath
         {
             get => streamingPath ?? Path.GetFullPath(Path.Combine(Engine.AssetsPath, "StreamingAssets"));
@@ -81,7 +79,6 @@ namespace UnityEngine
     {
         static int level = 2;
         public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = index;
     }
 
     /// <summary>Kept as JSON in PlayerPrefs.json in the data folder.</summary>
@@ -100,10 +97,6 @@ namespace UnityEngine
         }
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out int i) ? i : defaultValue;
-        public static void SetInt(string key, int value) => SetString(key, value.ToString());
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);

@@ -342,7 +342,6 @@ namespace UnityEngine
         public virtual bool isDone => done;
         public virtual float progress => isDone ? 1 : 0;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         /// <summary>Marks the operation finished and raises completed.</summary>
         protected internal void Finish()
@@ -365,10 +364,8 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
 
         internal static void Advance(float dt)
         {

@@ -75,15 +75,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Mathf.Clamp(index, 0, parentT.children.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
         internal virtual void CopyLocal(Transform t)
         {
@@ -143,6 +134,5 @@ namespace UnityEngine
         public Vector3 translation, scale;
         public Matrix4x4(Vector3 translation, Vector3 scale) { this.translation = translation; this.scale = scale; }
         public Vector3 MultiplyPoint3x4(Vector3 p) => translation + new Vector3(p.x * scale.x, p.y * scale.y, p.z * scale.z);
-        public Vector3 MultiplyPoint(Vector3 p) => MultiplyPoint3x4(p);
     }
 }

@@ -167,12 +167,8 @@ namespace UnityEngine
 
 namespace UnityEngine.U2D
 {
-    public class SpriteAtlas : Object
-    {
-        public readonly List<Sprite> sprites = new List<Sprite>();
-        public int spriteCount => sprites.Count;
-        public Sprite GetSprite(string name) => sprites.Find(s => s.name == name);
-    }
+    /// <summary>ResMgr.LoadAtlas hands it on; no member is called.</summary>
+    public class SpriteAtlas : Object { }
 }
 
 namespace UnityEngine.Rendering

@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1;
         public bool isPlaying { get; private set; }
         // Clips given to PlayOneShot, in order (what a test checks was heard).
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
