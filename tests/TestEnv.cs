@@ -33,6 +33,7 @@ public static class TestEnv
         Application.platform = RuntimePlatform.LinuxPlayer;
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         PlayerPrefs.Reload();
+        AppMgr.ApkInfoUrl = null; // a test that chose a fixed server leaves nothing behind to call
         AndroidJavaObject.Reset();
         io.openinstall.unity.OpenInstall.Reset();
         return data;
