@@ -263,9 +263,11 @@ namespace Cyratra
                 }
                 Thread.Sleep(1);
             }
+            // Still flagged: the connection failed under the loop; a stop from this side cleared it.
+            bool passive = ThreadFlag;
             _thread = null;
             ThreadFlag = false;
-            if (ParaSocket.instance != null)
+            if (passive && ParaSocket.instance != null)
                 ParaSocket.instance.initiative = true;
             StopSocketClient();
         }
