@@ -255,7 +255,7 @@ public class BootTests
         Assert.True(logo);
 
         var v = Until(() => UpdateMgr.Instance.vMgr, "Update_UI");
-        Engine.RunUntil(() => false, 30);
+        TestEnv.Frames(30);
         Assert.NotEqual("正在检查更新", v.titleText.text);
         Assert.Null(v.apkInfo);
         logo.DisSelf();

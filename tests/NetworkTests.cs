@@ -43,17 +43,10 @@ return { ['1'] = 1 }";
         LuaFileUtils.LuaDir = dir;
         LuaManager.luaEnv = null;
         TestEnv.Boot("http://127.0.0.1:1", "CloseUpdate=true");
-        Wait(() => LuaManager.luaEnv?.GetFunction("onSocket") != null, "Lua started");
+        TestEnv.Until(() => LuaManager.luaEnv?.GetFunction("onSocket") != null, "Lua started");
     }
     static string[] Events() => ((string)LuaManager.luaEnv.DoString("return table.concat(ev, '|')")[0]).Split('|');
     static int Count(string e) => Events().Count(x => x == e);
-
-    // Steps frames in real time (sockets and HTTP run on other threads).
-    static void Wait(Func<bool> cond, string what)
-    {
-        for (int i = 0; i < 2000 && !cond(); i++) { Engine.Step(); Thread.Sleep(5); }
-        Assert.True(cond(), "never happened: " + what);
-    }
 
     static TcpListener Listen() { var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); return l; }
     static int Port(TcpListener l) => ((IPEndPoint)l.LocalEndpoint).Port;
@@ -76,9 +69,9 @@ return { ['1'] = 1 }";
         var ps = ParaSocket.instance;
         ps.StartConnect("game", "127.0.0.1", Port(l));
         var srv = Accept(l);
-        Wait(() => Count("ONCONNECTEVENT") == 1, "connect event");
+        TestEnv.Until(() => Count("ONCONNECTEVENT") == 1, "connect event");
         srv.Send(Packet(1001, 2, new byte[] { 0x68, 0x69 }));
-        Wait(() => Events().Contains("pkt 1001 6869 game"), "packet in onSocket");
+        TestEnv.Until(() => Events().Contains("pkt 1001 6869 game"), "packet in onSocket");
         var client = ps.getClient("game");
         ps.StartConnect("game", "127.0.0.1", 1);
         Assert.Same(client, ps.getClient("game"));
@@ -88,8 +81,8 @@ return { ['1'] = 1 }";
         client.SendAsyncMsg(pkg.buffer);
         Assert.Equal(Packet(2002, body.Length, body), Read(srv, 10 + body.Length));
         srv.Close();
-        Wait(() => ps.getStatue("game") == null, "status dropped");
-        Engine.RunUntil(() => false, 5);
+        TestEnv.Until(() => ps.getStatue("game") == null, "status dropped");
+        TestEnv.Frames(5);
         Assert.Equal(1, Count("ONDISCONNETEVENT game true"));
         Assert.Equal(1, Count("ONCONNECTEVENT"));
     }
@@ -102,20 +95,20 @@ return { ['1'] = 1 }";
         var ps = ParaSocket.instance;
         Action<string> open = n => { ps.StartConnect(n, "127.0.0.1", Port(l)); Accept(l); ps.registerHandler(n, 1, "Cyratra", "HandlerBase"); };
         foreach (var n in new[] { "a", "b", "c" }) open(n);
-        Wait(() => Count("ONCONNECTEVENT") == 3, "three connects");
+        TestEnv.Until(() => Count("ONCONNECTEVENT") == 3, "three connects");
         ps.StopAllSocketAdditionThis("a");
         Assert.NotNull(ps.getClient("a"));
         Assert.NotNull(ps.getHandler("a", 1));
         Assert.True(ps.getClient("b") == null && ps.getClient("c") == null && ps.getHandler("b", 1) == null && ps.getHandler("c", 1) == null);
         ps.StopConnect("a");
         Assert.True(ps.getClient("a") == null && ps.getHandler("a", 1) == null);
-        Wait(() => new[] { "a", "b", "c" }.All(n => Count("ONDISCONNETEVENT " + n + " true") == 1), "three disconnects");
+        TestEnv.Until(() => new[] { "a", "b", "c" }.All(n => Count("ONDISCONNETEVENT " + n + " true") == 1), "three disconnects");
         open("d");
         open("e");
-        Wait(() => Count("ONCONNECTEVENT") == 5, "two more connects");
+        TestEnv.Until(() => Count("ONCONNECTEVENT") == 5, "two more connects");
         ps.StopAllSocket(false);
         Assert.True(ps.getClient("d") == null && ps.getClient("e") == null);
-        Wait(() => Count("ONDISCONNETEVENT d false") == 1 && Count("ONDISCONNETEVENT e false") == 1, "stop-all disconnects");
+        TestEnv.Until(() => Count("ONDISCONNETEVENT d false") == 1 && Count("ONDISCONNETEVENT e false") == 1, "stop-all disconnects");
     }
 
     // Negative body length closes the socket; a refused connect only logs; a malformed buffer stops all and shows the quit dialog.
@@ -127,9 +120,9 @@ return { ['1'] = 1 }";
         var l = Listen();
         ps.StartConnect("neg", "127.0.0.1", Port(l));
         var srv = Accept(l);
-        Wait(() => Count("ONCONNECTEVENT") == 1, "connect");
+        TestEnv.Until(() => Count("ONCONNECTEVENT") == 1, "connect");
         srv.Send(Packet(5, -1, new byte[0]));
-        Wait(() => Count("ONDISCONNETEVENT neg true") == 1, "disconnect after bad length");
+        TestEnv.Until(() => Count("ONDISCONNETEVENT neg true") == 1, "disconnect after bad length");
         srv.ReceiveTimeout = 5000;
         Assert.Equal(0, srv.Receive(new byte[1]));
         var free = Listen();
@@ -137,17 +130,17 @@ return { ['1'] = 1 }";
         free.Stop();
         int before = Events().Length;
         ps.StartConnect("none", "127.0.0.1", port);
-        Wait(() => { lock (log) return log.Any(m => m.StartsWith("Warning") && m.Contains("refused")); }, "refusal logged");
-        Engine.RunUntil(() => false, 5);
+        TestEnv.Until(() => { lock (log) return log.Any(m => m.StartsWith("Warning") && m.Contains("refused")); }, "refusal logged");
+        TestEnv.Frames(5);
         Assert.Equal(before, Events().Length);
         ps.StartConnect("game", "127.0.0.1", Port(l));
         Accept(l);
-        Wait(() => Count("ONCONNECTEVENT") == 2, "connect again");
+        TestEnv.Until(() => Count("ONCONNECTEVENT") == 2, "connect again");
         ps.getStatue("game").Decode(new byte[] { 1, 2, 3 });
         Assert.Null(ps.getClient("game"));
-        Wait(() => Count("ONDISCONNETEVENT game false") == 1, "disconnect after bad buffer");
+        TestEnv.Until(() => Count("ONDISCONNETEVENT game false") == 1, "disconnect after bad buffer");
         var dlg = (DialogUICtrl)null;
-        Wait(() => (dlg = WindowManager.Instance.GetWindowOBj("DialogUI") as DialogUICtrl) != null && dlg.tipText.text == "获取服务器消息错误", "warning dialog");
+        TestEnv.Until(() => (dlg = WindowManager.Instance.GetWindowOBj("DialogUI") as DialogUICtrl) != null && dlg.tipText.text == "获取服务器消息错误", "warning dialog");
         dlg.RightButton.onClick.Invoke();
         Assert.True(Engine.QuitRequested);
     }
@@ -176,7 +169,7 @@ return { ['1'] = 1 }";
             srv.Send(pkt, at, n, SocketFlags.None);
             at += n;
             r.readSoket(c);
-            Wait(() => r.Idle, "piece read");
+            TestEnv.Until(() => r.Idle, "piece read");
             if (at < pkt.Length) Assert.Equal(at, r.Buf.Length);
         }
         Assert.True(r.Buf == null && r.Body == 0);
@@ -226,13 +219,13 @@ return { ['1'] = 1 }";
     public void ProtobufGarbageShowsReloadDialog()
     {
         TestEnv.Boot("http://127.0.0.1:1", "CloseUpdate=true");
-        Engine.RunUntil(() => false, 3);
+        TestEnv.Frames(3);
         Assert.Null(UtilProtobuf<object>.encode(new object()));
         bool reload = false;
         EventDispatcher.AddEventListener("START_UPDATE_INIT", () => reload = true);
         Assert.Null(UtilProtobuf<NetMsg>.decode(new byte[] { 0x12, 0x09, 0x01 }));
         var dlg = (DialogUICtrl)null;
-        Wait(() => (dlg = WindowManager.Instance.GetWindowOBj("DialogUI") as DialogUICtrl) != null && dlg.tipText.text == "获取游戏消息失败，请重新进入游戏", "warning dialog");
+        TestEnv.Until(() => (dlg = WindowManager.Instance.GetWindowOBj("DialogUI") as DialogUICtrl) != null && dlg.tipText.text == "获取游戏消息失败，请重新进入游戏", "warning dialog");
         dlg.RightButton.onClick.Invoke();
         Assert.True(reload);
     }
@@ -282,11 +275,11 @@ return { ['1'] = 1 }";
         var headers = (LuaTable)lua.DoString("return { ['Content-Type'] = 'application/json', ['X-Token'] = 't1' }")[0];
         var got = new Dictionary<string, object>();
         HttpUtil.Get(srv.Url + "/a", r => got["get"] = r);
-        HttpUtil.Get(srv.Url + "/b", r => got["getT"] = r, 5);
+        HttpUtil.Get(srv.Url + "/b", r => got["getT"] = r, 30);
         HttpUtil.Post(srv.Url + "/form", r => got["form"] = r, lua.DoString("return { name = '张三', id = 3 }")[0]);
         HttpUtil.Post(srv.Url + "/www", r => got["www"] = r, data, headers);
-        HttpUtil.Post(srv.Url + "/uwr", r => got["uwr"] = r, data, headers, 5);
-        Wait(() => got.Count == 5, "five callbacks");
+        HttpUtil.Post(srv.Url + "/uwr", r => got["uwr"] = r, data, headers, 30);
+        TestEnv.Until(() => got.Count == 5, "five callbacks");
         Assert.Equal("echo /a", ((UnityWebRequest)got["get"]).downloadHandler.text);
         Assert.Equal("echo /b", ((UnityWebRequest)got["getT"]).downloadHandler.text);
         Assert.Equal("echo /www", ((WWW)got["www"]).text);
@@ -312,7 +305,7 @@ return { ['1'] = 1 }";
         object done = null;
         string dest = Path.Combine(data, "dl", "sub", "half.bin");
         HttpUtil.DownFile(srv.Url + "/half", dest, r => done = r, progress.Add, 0.05f);
-        Wait(() => done != null, "DownFile callback");
+        TestEnv.Until(() => done != null, "DownFile callback");
         Assert.Equal(200000, File.ReadAllBytes(dest).Length);
         Assert.Contains(progress, p => p > 0 && p < 1);
         string folder = Path.Combine(data, "srv");
@@ -327,7 +320,7 @@ return { ['1'] = 1 }";
         progress.Clear();
         int code = 1;
         HttpUtil.DownFileResumeFromBreakPoint(up.Url + "/game.apk", apk, c => code = c, progress.Add, 0.05f);
-        Wait(() => code != 1, "resume callback");
+        TestEnv.Until(() => code != 1, "resume callback");
         Assert.Equal(0, code);
         Assert.Equal(full, File.ReadAllBytes(apk));
         Assert.False(File.Exists(apk + ".tmp"));
@@ -345,7 +338,7 @@ return { ['1'] = 1 }";
         var got = new Dictionary<string, object>();
         HttpUtil.Get(srv.Url + "/slow", r => got["get"] = r, 1);
         HttpUtil.Post(srv.Url + "/slow", r => got["post"] = r, lua.DoString("return { a = 1 }")[0], 1);
-        Wait(() => got.Count == 2, "timeouts");
+        TestEnv.Until(() => got.Count == 2, "timeouts");
         Assert.Equal("Request timeout", ((UnityWebRequest)got["get"]).error);
         Assert.Equal("Request timeout", ((UnityWebRequest)got["post"]).error);
         var free = Listen();
@@ -353,7 +346,7 @@ return { ['1'] = 1 }";
         free.Stop();
         int code = 1;
         HttpUtil.DownFileResumeFromBreakPoint("http://127.0.0.1:" + port + "/x.apk", Path.Combine(data, "x.apk"), c => code = c, null);
-        Wait(() => code != 1, "unreachable callback");
+        TestEnv.Until(() => code != 1, "unreachable callback");
         Assert.Equal(-2, code);
         lua.Dispose();
         srv.Stop();

@@ -103,7 +103,7 @@ public class RenderUtilTests : IDisposable
         to.goal = new GameObject("goal");
         to.goal.transform.position = new Vector3(6, 0, 0);
         to.move = true;
-        for (int i = 0; i < 5; i++) Engine.Step();
+        TestEnv.Frames(5);
         Assert.True(coin.transform.position == Vector3.zero);
         ani.Play("coin_my");
         Transform ct = coin.transform;

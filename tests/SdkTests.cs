@@ -107,7 +107,7 @@ public class SdkTests
         Assert.Equal("ON_WX_LOGIN_BACK=", LastEvent());
         Assert.Equal("bad", Tip(() => sdk.SendMessage("OnSdkLoginCallBack", "{\"errCode\":\"1\",\"errMsg\":\"bad\"}")));
         Assert.Contains("zfbPoy支付取消6001", Logs(() => sdk.SendMessage("AlipoyResultMemo", "6001")));
-        Engine.RunUntil(() => false, 10);
+        TestEnv.Frames(10);
         Assert.False(WindowManager.Instance.CurWindowIsOpen("DialogUI"));
 
         sdk.SendMessage("InitSdkInfo", "{\"sdkName\":\"a\",\"useWcLogin\":\"true\",\"isSdkQuit\":\"true\"}");

@@ -46,6 +46,12 @@ public static class TestEnv
         return Player.Program.LayOutBootScene(serverUrl, settings);
     }
 
+    /// <summary>Steps the given number of frames of 1/30 s.</summary>
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) Engine.Step(1f / 30);
+    }
+
     /// <summary>
     /// Steps frames (1/30 s each, about real time, since file and HTTP reads run on other threads)
     /// until the condition holds; fails the test when it does not within the given seconds.
@@ -57,7 +63,7 @@ public static class TestEnv
         {
             if (clock.Elapsed.TotalSeconds > seconds) throw new Xunit.Sdk.XunitException("never happened: " + what);
             Engine.Step(1f / 30);
-            System.Threading.Thread.Sleep(1);
+            System.Threading.Thread.Sleep(5);
         }
     }
 }

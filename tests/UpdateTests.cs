@@ -70,7 +70,7 @@ public class UpdateTests
         string apk = Path.Combine(data, "game.apk");
         Func<bool> installed = () => AndroidJavaObject.Calls.Any(c => c.Member == "InstallApk" && (string)c.Args[0] == apk);
         TestEnv.Until(installed, "InstallApk", 5000);
-        Engine.RunUntil(() => false, 30);
+        TestEnv.Frames(30);
         s.Stop();
         Assert.Equal("server game.apk", File.ReadAllText(apk));
         Assert.Equal(0, finish());

@@ -49,18 +49,6 @@ namespace UnityEngine
                 if (d.Value <= Time.time) { destroyQueue.Remove(d); DestroyNow(d.Key); }
         }
 
-        /// <summary>Steps frames until the condition holds or maxFrames pass; true when it held.</summary>
-        public static bool RunUntil(Func<bool> condition, int maxFrames = 1000, float dt = 1f / 30)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (condition()) return true;
-                Step(dt);
-                if (i % 10 == 9) System.Threading.Thread.Sleep(1);
-            }
-            return condition();
-        }
-
         /// <summary>Destroys every object and clears all engine state (tests).</summary>
         public static void Reset()
         {
