@@ -116,7 +116,9 @@ r[10] = not ok and e
 ok, e = pcall(function() SceneMgr.Instance = nil end)
 r[11] = not ok and e
 r[12] = SceneMgr.Instance == SceneMgr.Instance and not rawequal(SceneMgr.Instance, SceneMgr.Instance) and SceneMgr.Instance ~= w
-return table.unpack(r, 1, 12)");
+ok, e = pcall(function() return SceneMgr.Instance.NoSuchMember end)
+r[13] = not ok and e
+return table.unpack(r, 1, 13)");
         Assert.Equal(true, r[0]);
         Assert.Equal(false, r[1]);
         Assert.Equal(true, r[2]);
@@ -129,6 +131,7 @@ return table.unpack(r, 1, 12)");
         Assert.Contains("invalid arguments to method: SceneMgr.IsScene", (string)r[9]);
         Assert.Contains("Instance", (string)r[10]);
         Assert.Equal(true, r[11]);
+        Assert.Contains("field or property NoSuchMember does not exist", (string)r[12]);
         TestEnv.Until(() => SceneMgr.Instance.IsScene("Main") && (bool)Lua("return shown == true"), "Main scene and window callback");
         Assert.True(WindowManager.Instance.CurWindowIsOpen("DialogUI"));
     }
@@ -203,6 +206,10 @@ return table.unpack(r, 1, 12)");
         Input.PressKey(KeyCode.Escape);
         Engine.Step();
         Assert.True(Got("KEYDOWN_ESCSSCENE"));
+        const string registrySize = "local n = 0 for _ in pairs(debug.getregistry()) do n = n + 1 end return n";
+        object before = Lua(registrySize);
+        for (int i = 0; i < 1000; i++) LuaManager.Instance.DispatchLuaEvent("PING");
+        Assert.Equal(before, Lua(registrySize));
         SceneMgr.Instance.GotoScene("Main");
         TestEnv.Until(() => Got("LOAD_SCENE_FINISH_CALLLUA"), "LOAD_SCENE_FINISH_CALLLUA");
         var scene = Lua("for _, e in ipairs(got) do if e[1] == 'LOAD_SCENE_FINISH_CALLLUA' then return e[2] end end");

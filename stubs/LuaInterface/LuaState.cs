@@ -47,8 +47,9 @@ local function finish(cls, name, base)
       if v ~= nil then return v end
       v = c['.get'][k]
       if v then return v(o) end
-      c = c['.base']
+      c = rawget(c, '.base')
     until not c
+    error('field or property ' .. k .. ' does not exist', 2)
   end
   function cls.__newindex(o, k, v)
     local c = cls
@@ -56,7 +57,7 @@ local function finish(cls, name, base)
       local s = c['.set'][k]
       if s then return s(o, v) end
       if s == false then error('field or property ' .. k .. ' is read-only', 2) end
-      c = c['.base']
+      c = rawget(c, '.base')
     until not c
     if rawequal(o, cls) then rawset(cls, k, v) else error('field or property ' .. k .. ' does not exist', 2) end
   end
@@ -77,6 +78,7 @@ return finish";
         static readonly KeraLua.LuaFunction GcFn = ToLua.Gc; // static: lua_close may run it after this state is collected
         readonly Lua L;
         readonly List<Delegate> keep = new List<Delegate>(); // native code holds these
+        readonly Dictionary<string, LuaFunction> funcs = new Dictionary<string, LuaFunction>();
         readonly int finish;
         Type cls, baseCls;
         string clsName;
@@ -181,10 +183,12 @@ return finish";
             return Results(L, 0);
         }
 
-        /// <summary>The global function of that name, or null.</summary>
+        /// <summary>The global function of that name, or null; the same object while the global holds the same function.</summary>
         public LuaFunction GetFunction(string name)
         {
-            LuaFunction f = L.GetGlobal(name) == LuaType.Function ? new LuaFunction(L, -1) : null;
+            LuaFunction f = null;
+            if (L.GetGlobal(name) == LuaType.Function && (!funcs.TryGetValue(name, out f) || !f.IsTop(L)))
+                funcs[name] = f = new LuaFunction(L, -1);
             L.Pop(1);
             return f;
         }

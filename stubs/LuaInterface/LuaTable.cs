@@ -21,6 +21,15 @@ namespace LuaInterface
         }
 
         internal void Push(Lua l) => l.RawGetInteger(LuaRegistry.Index, r);
+
+        /// <summary>Whether the value on top of l's stack is this one.</summary>
+        internal bool IsTop(Lua l)
+        {
+            Push(l);
+            bool same = l.RawEqual(-1, -2);
+            l.Pop(1);
+            return same;
+        }
     }
 
     public class LuaTable : LuaBaseRef
