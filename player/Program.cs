@@ -73,8 +73,24 @@ namespace Player
             root.AddComponent<SDKReportMgr>();
             root.AddComponent<DownloadMgr>();
             root.AddComponent<ServerAddress>().url = serverUrl;
+            LayOutLogo();
             root.SetActive(true);
             return root;
+        }
+
+        /// <summary>
+        /// The opening logo: OpenLoad and its Animator, disabled until LoadEnd, whose clip (blank art)
+        /// ends with the event DisSelf.
+        /// </summary>
+        static void LayOutLogo()
+        {
+            var logo = new GameObject("OpenLoad", typeof(RectTransform));
+            var tween = logo.AddComponent<Animator>();
+            tween.enabled = false;
+            var clip = new AnimationClip { name = "OpenLogo", length = 3 };
+            clip.AddEvent(new AnimationEvent { time = clip.length, functionName = "DisSelf" });
+            tween.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip } };
+            logo.AddComponent<OpenLoad>().Opentween = tween;
         }
 
         static void Apply(AppMgr app, string setting)

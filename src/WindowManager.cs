@@ -15,18 +15,19 @@ public class WindowManager : BaseComponent<WindowManager>
     }
 
     /// <summary>
-    /// Hides every open window of that name; one that is not cached is released and destroyed.
+    /// Hides and destroys every open window of that name; one that is not cached also releases its prefab.
     /// </summary>
     void OnCloseWindows(object winName)
     {
-        foreach (UIBase win in LayerManager.OpenWindows((string)winName))
-        {
-            win.GetComponent<CanvasGroup>().DOKill();
-            win.CacheGameobject.SetActive(false);
-            if (win.destroyData == null) continue;
-            DestroyWindow(win);
-            Destroy(win.CacheGameobject);
-        }
+        foreach (UIBase win in LayerManager.OpenWindows((string)winName)) HideWindow(win);
+    }
+
+    void HideWindow(UIBase win)
+    {
+        win.GetComponent<CanvasGroup>().DOKill();
+        win.CacheGameobject.SetActive(false);
+        DestroyWindow(win);
+        Destroy(win.CacheGameobject);
     }
 
     /// <summary>
@@ -219,14 +220,23 @@ public class WindowManager : BaseComponent<WindowManager>
     /// <param name="time">显示时间</param>
     public void ShowTips(string text, float time = 1.5f)
     {
-        ShowWindow("DialogUI", GameConstManager.LayerIndex.UI, new object[] { text, null, null, null, null });
-        StartCoroutine(CloseTips(time));
+        object[] tip = new object[] { text, null, null, null, null };
+        ShowWindow("DialogUI", GameConstManager.LayerIndex.UI, tip);
+        StartCoroutine(CloseTips(time, tip));
     }
 
-    IEnumerator CloseTips(float time)
+    /// <summary>
+    /// Closes only the window that this tip opened; other dialogs stay open.
+    /// </summary>
+    IEnumerator CloseTips(float time, object tip)
     {
         yield return new WaitForSeconds(time);
-        CloseWindow("DialogUI");
+        foreach (UIBase win in LayerManager.OpenWindows("DialogUI"))
+        {
+            if (win.Parameter != tip) continue;
+            HideWindow(win);
+            InputManager.Instance.SetUITouch(UITouchType.NoTouch);
+        }
     }
 
 

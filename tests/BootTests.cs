@@ -82,7 +82,7 @@ public class BootTests
         var v = Until(() => UpdateMgr.Instance.vMgr, "Update_UI");
         Assert.Equal(SceneMgr.Instance.SceneHolder, v.transform.parent);
         Until(() => v.apkInfo, "InitApkInfoVo answered");
-        Assert.Equal(new[] { "Main" }, scenes);
+        Assert.Equal(new[] { "Entrance", "Main" }, scenes);
         Assert.Equal("Main", SceneManager.GetActiveScene().name);
         Assert.True(root);
         int[] order = { At("当前的游戏版本号: 1.0"), At("当前的游戏渠道号：" + ChannelInfo.channelCode), At("当前的操作系统：" + SystemInfo.operatingSystem),
@@ -180,28 +180,15 @@ public class BootTests
         Assert.True(Engine.QuitRequested && Time.frameCount == 3);
     }
 
-    // Job 3: the tester panel shows the current settings and applies channel, server and apk mode only on its button.
+    // Job 3: the shipped tester panel, opened from Lua, shows the current settings and applies channel, server and apk mode only on its button.
     [Fact]
     public void TesterPanelAppliesOnButton()
     {
         Start("iplink=内网唐康雄", "apkmode=硬盒包");
-        Engine.Step();
         ChannelInfo.channelCode = 55;
-        var go = new GameObject("TestPanel", typeof(RectTransform));
-        go.SetActive(false);
-        T Child<T>(string name) where T : Component
-        {
-            var c = new GameObject(name, typeof(RectTransform));
-            c.transform.SetParent(go.transform);
-            return c.AddComponent<T>();
-        }
-        var p = go.AddComponent<TestPanelCtrl>();
-        p.ChanelInput = Child<InputField>("Chanel");
-        p.PackSelet = Child<Dropdown>("Pack");
-        p.serverSelet = Child<Dropdown>("Server");
-        p.clickBtn = Child<Button>("Btn");
-        p.Panel = go;
-        go.SetActive(true);
+        TestEnv.Until(() => At("Lua starting") >= 0, "Lua started");
+        LuaFramework.LuaManager.luaEnv.DoString("WindowManager.Instance:ShowWindow('TestPanel', 0)");
+        var p = Until(() => TestPanelCtrl.Instance, "TestPanel");
         Assert.Equal(("55", 4, 1), (p.ChanelInput.text, p.serverSelet.value, p.PackSelet.value));
 
         p.ChanelInput.text = "77";
@@ -235,31 +222,26 @@ public class BootTests
         }
     }
 
-    // Job 5: the logo loads Entrance held until 0.9, then plays its animation; the update asks for apk info only after DisSelf.
+    // Job 5: the start's logo loads Entrance held until 0.9, then plays its clip, whose end event DisSelf lets the update ask for apk info.
     [Fact]
     public void OpeningLogoHoldsUpdateUntilGone()
     {
         Start();
-        var go = new GameObject("OpenLoad");
-        go.SetActive(false);
-        var anim = go.AddComponent<Animator>();
-        anim.enabled = false;
-        var logo = go.AddComponent<OpenLoad>();
-        logo.Opentween = anim;
-        go.SetActive(true);
+        var logo = OpenLoad.Instance;
         Engine.Step();
-        Assert.False(anim.enabled);
-        TestEnv.Until(() => anim.enabled, "LoadEnd");
+        Assert.False(logo.Opentween.enabled);
+        TestEnv.Until(() => logo.Opentween.enabled, "LoadEnd");
+        float shown = Time.time;
         Assert.DoesNotContain("Entrance", scenes);
-        TestEnv.Until(() => scenes.Contains("Entrance"), "Entrance");
-        Assert.True(logo);
+        Engine.Step();
+        Assert.Contains("Entrance", scenes);
 
         var v = Until(() => UpdateMgr.Instance.vMgr, "Update_UI");
-        TestEnv.Frames(30);
+        Assert.True(logo);
         Assert.NotEqual("正在检查更新", v.titleText.text);
         Assert.Null(v.apkInfo);
-        logo.DisSelf();
+        TestEnv.Until(() => !logo, "DisSelf");
+        Assert.InRange(Time.time - shown, 3, 3.1);
         Until(() => v.apkInfo, "InitApkInfoVo answered");
-        Assert.False(logo);
     }
 }

@@ -209,7 +209,8 @@ public class SceneWindowTests : IDisposable
     [Fact]
     public void WindowsShowCloseAndDestroy()
     {
-        Boot(("AbPathInfo.xml", Ab("TestWin .prefab ui")), ("Android/ui", Zip("testwin.prefab", Pf("X", "ProbeWin"))));
+        Boot(("@Resources/WindowConfig.json", "{\"windows\":[{\"winName\":\"DialogUI\",\"folder\":\"UI\"},{\"winName\":\"TestWin\",\"folder\":\"UI\",\"isESC\":true,\"IsCache\":true}]}"),
+            ("AbPathInfo.xml", Ab("TestWin .prefab ui")), ("Android/ui", Zip("testwin.prefab", Pf("X", "ProbeWin"))));
         var wm = WindowManager.Instance;
         var sm = SceneMgr.Instance;
         wm.CloseAllWindow();
@@ -237,7 +238,7 @@ public class SceneWindowTests : IDisposable
         Assert.Equal((sm.WindowsHolder, 0), (dlg.transform.parent, dlg.layerIndex));
         wm.CloseWindow("TestWin");
         Engine.Step();
-        Assert.True(!wm.CurWindowIsOpen("TestWin") && win != null && wm.GetCurOpenUI() && ResManager.Pool.ContainsKey("UI/TestWin"));
+        Assert.True(!wm.CurWindowIsOpen("TestWin") && win == null && wm.GetCurOpenUI() && ResManager.Pool.ContainsKey("UI/TestWin"));
         wm.CloseWindow("DialogUI");
         Engine.Step();
         Assert.True(dlg == null && !wm.GetCurOpenUI() && !ResManager.Pool.ContainsKey("UI/DialogUI"));
@@ -252,7 +253,9 @@ public class SceneWindowTests : IDisposable
 
         wm.ShowWindow("TestWin", 1);
         wm.CloseAllWindow();
+        Engine.Step();
         Assert.True(!wm.CurWindowIsOpen("TestWin") && !wm.CurWindowIsOpen("DialogUI") && !wm.GetCurOpenUI());
+        Assert.True(sm.TopWindowsHolder.childCount == 0 && ResManager.Pool.ContainsKey("UI/TestWin"));
     }
 
     // Job 4: dialogs show text, labels and buttons; confirm closes then calls back; tips close after their time.
@@ -283,10 +286,15 @@ public class SceneWindowTests : IDisposable
         Assert.False(wm.CurWindowIsOpen("DialogUI"));
 
         wm.ShowTips("tip", 0.5f);
-        Assert.Equal("tip", dialog().tipText.text);
+        var tip = dialog();
+        Assert.True(tip.tipText.text == "tip" && !tip.CloseBtn.gameObject.activeSelf);
         Engine.Step(0.4f);
-        Assert.True(wm.CurWindowIsOpen("DialogUI"));
+        bool confirmed = false;
+        wm.ShowDialog("sure?", () => confirmed = true, () => { });
+        Assert.True(tip.IsOpen);
         Engine.Step(0.2f);
-        Assert.False(wm.CurWindowIsOpen("DialogUI"));
+        Assert.True(tip == null);
+        dialog().RightButton.OnPointerClick(null);
+        Assert.True(confirmed && !wm.CurWindowIsOpen("DialogUI"));
     }
 }

@@ -26,6 +26,7 @@ public static class TestEnv
         Engine.Reset();
         var listeners = (Dictionary<string, Delegate>)typeof(EventDispatcher).GetField("listeners", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
         listeners.Clear();
+        typeof(Dark.WindowsConfig).GetField("windows", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Engine.AssetsPath = Assets;
         string data = Path.Combine(Path.GetTempPath(), "gc-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);

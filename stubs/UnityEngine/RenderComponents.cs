@@ -1,6 +1,7 @@
-// Stand-in for Unity's rendering components (MeshFilter, renderers, Camera, Animator, PolygonCollider2D, Gizmos), written from this project's callers.
+// Stand-in for Unity's rendering components (MeshFilter, renderers, Camera, Animator and its clips, PolygonCollider2D, Gizmos), written from this project's callers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -42,12 +43,54 @@ namespace UnityEngine
         public bool IsName(string n) => name != null && (n == name || n == "Base Layer." + name);
     }
 
-    // Plays nothing; Play sets the current state that GetCurrentAnimatorStateInfo reports.
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
+    public class AnimationClip : Object
+    {
+        internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        public float length { get; set; }
+        public void AddEvent(AnimationEvent evt) => events.Add(evt);
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
+    }
+
+    // Plays its controller's first clip once, from the frame it is active and enabled: each event goes to
+    // the GameObject by SendMessage when the clip's time passes the event's time. Disabling rewinds it.
+    // Play sets the current state that GetCurrentAnimatorStateInfo reports.
     public class Animator : Behaviour
     {
         AnimatorStateInfo state;
+        [NonSerialized] float played = -1;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void Play(string stateName) => state.name = stateName.Substring(stateName.LastIndexOf('.') + 1);
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => state;
+
+        // Engine.Reset clears PreUpdate, then runs OnReset, which puts the hook back.
+        static Animator()
+        {
+            Engine.PreUpdate += Advance;
+            Engine.OnReset += () => Engine.PreUpdate += Advance;
+        }
+
+        static void Advance()
+        {
+            foreach (var a in Engine.SceneObjects().SelectMany(o => o.GetComponents<Animator>()))
+            {
+                AnimationClip clip = a.runtimeAnimatorController?.animationClips.FirstOrDefault();
+                if (!a.isActiveAndEnabled || clip == null) { a.played = -1; continue; }
+                float from = Math.Max(a.played, 0);
+                a.played = from + Time.deltaTime;
+                foreach (var e in clip.events.ToArray())
+                    if (e.time >= from && e.time < a.played) a.SendMessage(e.functionName);
+            }
+        }
     }
 
     public class Collider2D : Behaviour { }
