@@ -130,8 +130,7 @@ public class NumUtil
 
     public static bool ContainsEmoji(string str)
     {
-        
-        return false;
+        return FilterEmoji(str) != (str ?? "");
     }
 
     /// <summary>

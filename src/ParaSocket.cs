@@ -147,7 +147,7 @@ public class ParaSocket : MonoBehaviour
         for (int i = 0; i < length; i++)
         {
             SocketClient client = SocketListManager.arrSocket[i];
-            if (client != null && client.info.socketName != socketname)
+            if (client != null && client.info != null && client.info.socketName != socketname)
             {
                 ae.Add(client.info.socketName);
             }

@@ -143,6 +143,14 @@ public class SDKMgr : MonoBehaviour
 
 	public void SendWechatPoy(string prepayid)
 	{
+		try
+		{
+			_mActivity.Call("wxPoy", prepayid);
+		}
+		catch (Exception e)
+		{
+			Debug.LogError("wxpoy错误：" + e);
+		}
 	}
 
 	public void SendAliPoy(string prepayid)

@@ -16,6 +16,8 @@ public class UpdateMgr : MonoBehaviour
     [HideInInspector]
     public VersionManager vMgr;
 
+    private long progressMax;
+
     void Awake()
     {
         Instance = this;
@@ -128,7 +130,8 @@ public class UpdateMgr : MonoBehaviour
     }
 
     /// <summary>
-    /// These accessors do nothing until the update UI has loaded; this one returns 0 in that case.
+    /// These accessors do nothing until the update UI has loaded; the maximum is kept without it
+    /// (CloseUpdate), so the preload still finishes.
     /// </summary>
     public float GetProgressMax()
     {
@@ -137,7 +140,7 @@ public class UpdateMgr : MonoBehaviour
             return vMgr.UpdateLoadingSlider.maxValue;
         }
 
-        return 0;
+        return progressMax;
     }
 
     public void SetLoadingTitle(string title)
@@ -150,6 +153,7 @@ public class UpdateMgr : MonoBehaviour
 
     public void SetProgressMax(long max)
     {
+        progressMax = max;
         if(vMgr)
         {
             vMgr.SetMaxProgress(max);

@@ -43,7 +43,7 @@ return { ['1'] = 1 }";
         LuaFileUtils.LuaDir = dir;
         LuaManager.luaEnv = null;
         TestEnv.Boot("http://127.0.0.1:1", "CloseUpdate=true");
-        TestEnv.Until(() => LuaManager.luaEnv?.GetFunction("onSocket") != null, "Lua started");
+        TestEnv.Until(() => LuaManager.luaEnv?.GetFunction("onSocket") != null && Events().Contains("START_LOGIN"), "START_LOGIN without the update");
     }
     static string[] Events() => ((string)LuaManager.luaEnv.DoString("return table.concat(ev, '|')")[0]).Split('|');
     static int Count(string e) => Events().Count(x => x == e);
@@ -85,6 +85,7 @@ return { ['1'] = 1 }";
         TestEnv.Frames(5);
         Assert.Equal(1, Count("ONDISCONNETEVENT game true"));
         Assert.Equal(1, Count("ONCONNECTEVENT"));
+        ps.StopAllSocketAdditionThis("other");
     }
 
     [Fact]

@@ -64,16 +64,17 @@ public class RenderUtilTests : IDisposable
         var root = new GameObject("combo");
         var colors = new[] { Color.red, Color.blue };
         var kids = new GameObject[2];
+        var quad = new Mesh
+        {
+            vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0) },
+            uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) },
+            triangles = new[] { 0, 1, 2, 2, 1, 3 },
+        };
         for (int i = 0; i < 2; i++)
         {
             kids[i] = Child(root, "k" + i);
             kids[i].transform.position = new Vector3(10 * i, 0, 0);
-            kids[i].AddComponent<MeshFilter>().mesh = new Mesh
-            {
-                vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0), new Vector3(1, 1, 0) },
-                uv = new[] { new Vector2(0, 0), new Vector2(1, 0), new Vector2(0, 1), new Vector2(1, 1) },
-                triangles = new[] { 0, 1, 2, 2, 1, 3 },
-            };
+            kids[i].AddComponent<MeshFilter>().sharedMesh = quad;
             kids[i].AddComponent<MeshRenderer>().sharedMaterial = new Material(new Shader()) { mainTexture = Tex(64 >> i, 64 >> i, colors[i]) };
         }
         root.AddComponent<CombineMeshAndMaterials>();
@@ -83,6 +84,7 @@ public class RenderUtilTests : IDisposable
         Assert.Equal(8, m.vertices.Length);
         Assert.True(m.vertices[5] == new Vector3(11, 0, 0));
         Assert.Equal(new[] { 0, 1, 2, 2, 1, 3, 4, 5, 6, 6, 5, 7 }, m.triangles);
+        Assert.Equal(new Vector2(1, 1), quad.uv[3]);
         for (int i = 0; i < 2; i++)
         {
             Assert.False(kids[i].activeSelf);
@@ -181,6 +183,7 @@ public class RenderUtilTests : IDisposable
         Assert.Equal(DateTimeOffset.FromUnixTimeMilliseconds(ms).LocalDateTime.ToString("MM月dd日HH时mm分"), NumUtil.GetDateTime(ms));
         Assert.True(NumUtil.IsNumber("-1.5"));
         Assert.Equal("a☺b", NumUtil.FilterEmoji("a😀☺b"));
+        Assert.True(NumUtil.ContainsEmoji("hi😀") && !NumUtil.ContainsEmoji("a☺b"));
         Assert.Equal(new byte[] { 0x61, 0xC3, 0xA9 }, NumUtil.EncodingUTF8("aé"));
         Assert.Equal(Encoding.Default.GetByteCount("中/a") - 26, NumUtil.GetLableLength("中/a"));
         Assert.Equal(3, NumUtil.GetUTF8Length("a😀"));

@@ -130,7 +130,7 @@ public class SceneWindowTests : IDisposable
     public void GotoSceneLoadsGroupsAndReplacesScene()
     {
         Boot(("SceneConfig.json", Cfg("{\"sceneName\":\"Far\",\"isShowWait\":true,\"keys\":[\"SceneRes\",\"Gem\"]}")),
-            ("AbPathInfo.xml", Ab("Gem .prefab a2", "Far .prefab a2")), ("Android/a2", Zip("gem.prefab", Pf("Gem"), "far.prefab", Pf("Far"))));
+            ("AbPathInfo.xml", Ab("Gem .spriteatlas a2", "Far .prefab a2")), ("Android/a2", Zip("Gem.spriteatlas", "", "far.prefab", Pf("Far"))));
         var sm = SceneMgr.Instance;
         GameObject main = sm.SceneHolder.GetChild(0).gameObject, bar = sm.Loader.transform.GetChild(0).gameObject;
         Func<string> text = () => bar.transform.Find("Process").GetComponent<Text>().text;
@@ -153,6 +153,7 @@ public class SceneWindowTests : IDisposable
         Assert.True(Logged("Lua event:\tLOAD_SCENE_DESTROY\tMain") && Logged("Lua event:\tLOAD_SCENE_FINISH_CALLLUA\tFar"));
         Assert.Equal(("100.00%", false), (text(), bar.activeSelf));
         Assert.True(sm.GetScene("Main") == null && sm.GetScene("Far") == sm.GetActiveScene() && !sm.IsScene("Main"));
+        Assert.IsType<UnityEngine.U2D.SpriteAtlas>(sm.GetActiveScene().GetScenemResbyGroups("Gem"));
         sm.GotoScene("Far");
         Assert.False(sm.HasSceneLoading);
         Input.PressKey(KeyCode.Escape);

@@ -83,6 +83,7 @@ public class SdkTests
             (() => m.OnUploadGameInfo("g"), "UploadGameInfo(g)"),
             (() => m.SdkPay("{}"), "SdkPurchase({})"),
             (() => m.SendAliPoy("p1"), "PayING(p1)"),
+            (() => m.SendWechatPoy("w1"), "wxPoy(w1)"),
             (() => SDKUtil.InstallApk("/a.apk"), "InstallApk(/a.apk)"),
             (() => m.CopyIDText("42"), "CopyTextToClipboard(42)"),
             (() => m.OpenPhoto(), "OpenGallery()"),

@@ -141,7 +141,7 @@ namespace AssemblyCSharp
 
             bytes.CopyTo(tmp, 0);
 
-            return bytes;
+            return tmp;
         }
 
         /// <summary>

@@ -8,7 +8,14 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+        [NonSerialized] Mesh own;
+
+        // Like Unity: the first read gives this filter its own copy of the shared mesh.
+        public Mesh mesh
+        {
+            get => own != null && own == sharedMesh ? own : (own = sharedMesh = sharedMesh == null ? new Mesh() : Instantiate(sharedMesh));
+            set => own = sharedMesh = value;
+        }
     }
 
     public class Renderer : Component
