@@ -190,6 +190,7 @@ public class BootTests
         LuaFramework.LuaManager.luaEnv.DoString("WindowManager.Instance:ShowWindow('TestPanel', 0)");
         var p = Until(() => TestPanelCtrl.Instance, "TestPanel");
         Assert.Equal(("55", 4, 1), (p.ChanelInput.text, p.serverSelet.value, p.PackSelet.value));
+        lock (log) Assert.DoesNotContain(log, l => l.Contains("资源不存在"));
 
         p.ChanelInput.text = "77";
         p.serverSelet.value = 1;

@@ -115,7 +115,7 @@ namespace AssemblyCSharp
 
             tmp[idx] = val;
 
-            return bytes;
+            return tmp;
         }
 
         /// <summary>
