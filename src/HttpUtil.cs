@@ -133,7 +133,6 @@ public class HttpUtil
         callBack(www);
     }
 
-    private static HttpWebResponse resp;
     /// <summary>
     /// 一个支持断点续传文件下载协程
     /// </summary>
@@ -153,6 +152,7 @@ public class HttpUtil
         // end, after the loop finishes.
         string tmpFileName = destFile + ".tmp";
         FileStream fs;
+        HttpWebResponse resp;
         if (File.Exists(tmpFileName))
         {
                 fs = File.OpenWrite(tmpFileName);
@@ -189,9 +189,9 @@ public class HttpUtil
         // already in the file plus 700 sent gives a total of 1000, and progress starts at 0.3.
         long totalLen = resp.ContentLength + fs.Length;
         bool failed = false;
-        // The loop stops once the file reaches the expected total, or when the stream can no
-        // longer be read.
-        while (fs.Length < totalLen)
+        // The loop stops once the file reaches the expected total (without a content length, -1,
+        // once the stream ends), or when the stream can no longer be read.
+        while (resp.ContentLength < 0 || fs.Length < totalLen)
         {
             try
             {
@@ -200,6 +200,11 @@ public class HttpUtil
                     // One read of at most 4 MB happens per progressCbTime wait, so the interval
                     // also sets how often data is pulled.
                     int len = stream.Read(buffer, 0, buffer.Length);
+                    // The stream ended: done when no length was given, else cut short.
+                    if (len == 0 && resp.ContentLength < 0)
+                        break;
+                    if (len == 0)
+                        throw new EndOfStreamException();
                     fs.Write(buffer, 0, len);
                     float pValue = fs.Length * 1.0f / totalLen;
                     if(null!= progressCallBack)
@@ -439,10 +444,10 @@ public class HttpUtil
             {
                 double dValue = (double) ide.Value;
                 // Lua numbers arrive as double. Whole values such as 3.0 (30 % 10 == 0) are stored
-                // as int so the JSON shows 3, while 2.5 (25 % 10 == 5) stays a double.
+                // as long so the JSON shows 3, while 2.5 (25 % 10 == 5) stays a double.
                 if (dValue * 10 % 10 == 0)
                 {
-                    result.Add(ide.Key.ToString() , (int)dValue);
+                    result.Add(ide.Key.ToString() , (long)dValue);
                 }
                 else
                 {

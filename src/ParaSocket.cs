@@ -239,10 +239,11 @@ public class ParaSocket : MonoBehaviour
                 // The reported initiative is the shared field, not a per-socket value.
                 if (OnDisConnetEvent != null)
                     OnDisConnetEvent(Statuclient.socketName, initiative);
-                // Dropping the status stops further polling of this socket. Inside the FixedUpdate
-                // loop, the next entry shifts into this index and is not visited until the next
-                // frame.
-                RemoveStatue(Statuclient.socketName);
+                // Dropping the status stops further polling of this socket; it stays for a new
+                // client that StartConnect has meanwhile tied to it. Inside the FixedUpdate loop,
+                // the next entry shifts into this index and is not visited until the next frame.
+                if (getClient(Statuclient.socketName) == null)
+                    RemoveStatue(Statuclient.socketName);
                 return;
             }
         }

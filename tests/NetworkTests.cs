@@ -85,6 +85,15 @@ return { ['1'] = 1 }";
         TestEnv.Frames(5);
         Assert.Equal(1, Count("ONDISCONNETEVENT game true"));
         Assert.Equal(1, Count("ONCONNECTEVENT"));
+        // A disconnect handler that reconnects at once: the new client keeps the name's status.
+        ParaSocket.OnDisConnet again = (n, i) => ps.StartConnect(n, "127.0.0.1", Port(l));
+        ps.OnDisConnetEvent += again;
+        ps.StartConnect("game", "127.0.0.1", Port(l));
+        Accept(l).Close();
+        TestEnv.Until(() => Count("ONDISCONNETEVENT game true") == 2, "second disconnect");
+        ps.OnDisConnetEvent -= again;
+        Accept(l).Send(Packet(1002, 1, new byte[] { 0x21 }));
+        TestEnv.Until(() => Events().Contains("pkt 1002 21 game"), "packet after reconnecting");
         ps.StopAllSocketAdditionThis("other");
     }
 
@@ -112,7 +121,7 @@ return { ['1'] = 1 }";
         TestEnv.Until(() => Count("ONDISCONNETEVENT d false") == 1 && Count("ONDISCONNETEVENT e false") == 1, "stop-all disconnects");
     }
 
-    // Negative body length closes the socket; a refused connect only logs; a malformed buffer stops all and shows the quit dialog.
+    // Negative body length closes the socket; a refused connect is reported as a disconnect; a malformed buffer stops all and shows the quit dialog.
     [Fact]
     public void SocketErrorPaths()
     {
@@ -129,11 +138,9 @@ return { ['1'] = 1 }";
         var free = Listen();
         int port = Port(free);
         free.Stop();
-        int before = Events().Length;
         ps.StartConnect("none", "127.0.0.1", port);
-        TestEnv.Until(() => { lock (log) return log.Any(m => m.StartsWith("Warning") && m.Contains("refused")); }, "refusal logged");
-        TestEnv.Frames(5);
-        Assert.Equal(before, Events().Length);
+        TestEnv.Until(() => Count("ONDISCONNETEVENT none true") == 1, "refusal reported");
+        lock (log) Assert.True(log.Any(m => m.StartsWith("Warning") && m.Contains("refused")) && ps.getClient("none") == null);
         ps.StartConnect("game", "127.0.0.1", Port(l));
         Accept(l);
         TestEnv.Until(() => Count("ONCONNECTEVENT") == 2, "connect again");
@@ -163,6 +170,8 @@ return { ['1'] = 1 }";
         c.Connect(IPAddress.Loopback, Port(l));
         var srv = Accept(l);
         var r = new Reader();
+        var ps = new GameObject("Net").AddComponent<ParaSocket>();
+        ps.addStatu("r");
         byte[] pkt = Packet(9, 5, new byte[] { 1, 2, 3, 4, 5 });
         int at = 0;
         foreach (int n in new[] { 3, 3, 4, 2, 3 })
@@ -174,6 +183,12 @@ return { ['1'] = 1 }";
             if (at < pkt.Length) Assert.Equal(at, r.Buf.Length);
         }
         Assert.True(r.Buf == null && r.Body == 0);
+        Assert.Equal(pkt, ps.getStatue("r").ListBuffer.Single());
+        bool failed = false;
+        r.OnReadErrEvent += () => failed = true;
+        r.readSoket(c);
+        c.Close();
+        TestEnv.Until(() => failed, "read error event");
         var p = new SocketPKGReader();
         byte[] head = { 0, 0, 0, 0, 0, 0, 0, 0, 0, 3 };
         p.onRead(head.Concat(new byte[] { 7, 8, 9, 1, 1 }).ToArray());
@@ -183,7 +198,6 @@ return { ['1'] = 1 }";
         Assert.True(!p.is_read_pkg && p.is_loop_end);
         p.onRead(new byte[] { 0, 0, 0 });
         Assert.False(p.is_read_pkg);
-        c.Close();
         l.Stop();
     }
 
@@ -231,7 +245,8 @@ return { ['1'] = 1 }";
         Assert.True(reload);
     }
 
-    // Plain HTTP server: records requests; /slow answers after 3 s, /half sends its body in two halves.
+    // Plain HTTP server: records requests; /slow answers after 3 s, /half sends its body in two halves,
+    // /short claims twice the body it sends, /nolen gives no length.
     class Http
     {
         public readonly List<(string line, Dictionary<string, string> head, string body)> Got = new List<(string, Dictionary<string, string>, string)>();
@@ -255,7 +270,8 @@ return { ['1'] = 1 }";
                 string path = lines[0].Split(' ')[1];
                 if (path == "/slow") Thread.Sleep(3000);
                 byte[] reply = path == "/half" ? new byte[200000] : Encoding.UTF8.GetBytes("echo " + path);
-                s.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + reply.Length + "\r\nConnection: close\r\n\r\n"));
+                string length = path == "/nolen" ? "" : "Content-Length: " + reply.Length * (path == "/short" ? 2 : 1) + "\r\n";
+                s.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + length + "Connection: close\r\n\r\n"));
                 s.Send(reply, reply.Length / 2, SocketFlags.None);
                 if (path == "/half") Thread.Sleep(500);
                 s.Send(reply, reply.Length / 2, reply.Length - reply.Length / 2, SocketFlags.None);
@@ -272,7 +288,7 @@ return { ['1'] = 1 }";
         TestEnv.Reset();
         var srv = new Http();
         var lua = new LuaState();
-        var data = (LuaTable)lua.DoString("return { name = '张三', id = 3, rate = 2.5, user = { lv = 7 } }")[0];
+        var data = (LuaTable)lua.DoString("return { name = '张三', id = 3, rate = 2.5, user = { lv = 7 }, ts = 1700000000123 }")[0];
         var headers = (LuaTable)lua.DoString("return { ['Content-Type'] = 'application/json', ['X-Token'] = 't1' }")[0];
         var got = new Dictionary<string, object>();
         HttpUtil.Get(srv.Url + "/a", r => got["get"] = r);
@@ -291,7 +307,7 @@ return { ['1'] = 1 }";
         {
             Assert.True(g.head["content-type"] == "application/json" && g.head["x-token"] == "t1", g.line);
             JsonData j = JsonMapper.ToObject(g.body);
-            Assert.True(j["id"].IsInt && (int)j["id"] == 3 && (double)j["rate"] == 2.5 && (string)j["name"] == "张三" && (int)j["user"]["lv"] == 7, g.body);
+            Assert.True(j["id"].IsInt && (int)j["id"] == 3 && (double)j["rate"] == 2.5 && (string)j["name"] == "张三" && (int)j["user"]["lv"] == 7 && (long)j["ts"] == 1700000000123, g.body);
         }
         lua.Dispose();
         srv.Stop();
@@ -321,8 +337,13 @@ return { ['1'] = 1 }";
         progress.Clear();
         int code = 1;
         HttpUtil.DownFileResumeFromBreakPoint(up.Url + "/game.apk", apk, c => code = c, progress.Add, 0.05f);
-        TestEnv.Until(() => code != 1, "resume callback");
-        Assert.Equal(0, code);
+        // A second download running beside it, still reading when the first one ends.
+        File.WriteAllBytes(Path.Combine(folder, "big.bin"), new byte[32 << 20]);
+        int bigCode = 1;
+        string big = Path.Combine(data, "big.bin");
+        HttpUtil.DownFileResumeFromBreakPoint(up.Url + "/big.bin", big, c => bigCode = c, null, 0.05f);
+        TestEnv.Until(() => code != 1 && bigCode != 1, "resume callbacks");
+        Assert.Equal((0, 0, 32 << 20), (code, bigCode, new FileInfo(big).Length));
         Assert.Equal(full, File.ReadAllBytes(apk));
         Assert.False(File.Exists(apk + ".tmp"));
         Assert.True(progress[0] >= 1 / 3f && progress.Last() == 1);
@@ -336,6 +357,12 @@ return { ['1'] = 1 }";
         string data = TestEnv.Reset();
         var srv = new Http();
         var lua = new LuaState();
+        int cut = 1, unsized = 1;
+        string nolen = Path.Combine(data, "nolen.txt");
+        HttpUtil.DownFileResumeFromBreakPoint(srv.Url + "/short", Path.Combine(data, "short.txt"), c => cut = c, null);
+        HttpUtil.DownFileResumeFromBreakPoint(srv.Url + "/nolen", nolen, c => unsized = c, null);
+        TestEnv.Until(() => cut != 1 && unsized != 1, "cut and unsized downloads");
+        Assert.Equal((-1, 0, "echo /nolen"), (cut, unsized, File.ReadAllText(nolen)));
         var got = new Dictionary<string, object>();
         HttpUtil.Get(srv.Url + "/slow", r => got["get"] = r, 1);
         HttpUtil.Post(srv.Url + "/slow", r => got["post"] = r, lua.DoString("return { a = 1 }")[0], 1);

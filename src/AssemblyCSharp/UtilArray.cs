@@ -68,7 +68,7 @@ namespace AssemblyCSharp
 
         public static byte[] writeUInt16(byte[] bytes, ushort val, int idx = 0)
         {
-            byte[] valarr = intToBytes2(val);
+            byte[] valarr = getArray(intToBytes2(val), 2, 2);
 
             int lenSub = (idx + valarr.Length) > bytes.Length ? (idx + valarr.Length) - bytes.Length : 0;
 
@@ -98,7 +98,7 @@ namespace AssemblyCSharp
 
         public static ushort readUInt16(byte[] bytes, int idx = 0)
         {
-             return  (ushort)bytesToInt2(bytes,idx);
+             return  (ushort)(((bytes[idx] & 0xFF) << 8) | (bytes[idx + 1] & 0xFF));
         }
 
         public static uint readUInt32(byte[] bytes, int idx = 0)

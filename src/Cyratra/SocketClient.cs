@@ -44,13 +44,13 @@ namespace Cyratra
         public void addInt32(int val)
         {
             byte[] buffer_len = System.BitConverter.GetBytes(val);
-            buffer[buffer.Length - 1] = buffer_len[0];
+            buffer = UtilArray.writeByteArr(buffer, buffer_len);
         }
 
         public void addInt16(int val)
         {
             byte[] buffer_len = System.BitConverter.GetBytes(val);
-            buffer[buffer.Length - 1] = buffer_len[0];
+            buffer = UtilArray.writeByteArr(buffer, UtilArray.getArray(buffer_len, 0, 2));
         }
 
         public void addProtobuf(byte[] bytes)
@@ -158,6 +158,9 @@ namespace Cyratra
             catch (System.Net.Sockets.SocketException e)
             {
                 Debuger.LogWarning(e);
+                if (ParaSocket.instance != null)
+                    ParaSocket.instance.initiative = true;
+                StopSocketClient();
             }
         }
 

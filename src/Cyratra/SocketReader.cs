@@ -70,7 +70,18 @@ namespace Cyratra
             byte[] buffer = ar.AsyncState as byte[];
             if (target != null)
             {
-                int result = target.EndReceive(ar);
+                int result;
+                try
+                {
+                    result = target.EndReceive(ar);
+                }
+                catch (Exception)
+                {
+                    is_loop_end = true;
+                    if (OnReadErrEvent != null)
+                        OnReadErrEvent();
+                    return;
+                }
                 if (result == 0)
                 {
                     is_loop_end = true;
@@ -126,6 +137,15 @@ namespace Cyratra
         {
             byte[] pkgBin = new byte[len_pkg];
             System.Array.Copy(buffer_read, pkgBin, len_pkg);
+            // The packet goes to the named socket's queue, where ParaSocket hands it to Lua.
+            SocketStatu statu = ParaSocket.instance != null ? ParaSocket.instance.getStatue(socketName) : null;
+            if (statu != null)
+            {
+                lock (statu.ListBuffer)
+                {
+                    statu.ListBuffer.Enqueue(pkgBin);
+                }
+            }
             int tl = buffer_read.Length - len_pkg;
             byte[] newbuffer = null;
             if (tl > 0)
