@@ -205,6 +205,7 @@ public class ResMgr : MonoBehaviour {
             }
             else {
                 Debuger.LogError("[预加载资源组配置错误]：" + www.error + ResPathUrl);
+                LoadAssetBack();
             }
         }
 
@@ -501,20 +502,33 @@ public class ResMgr : MonoBehaviour {
                         var asset = req.assetbundle_obj.LoadAsset(res.fullName);
                         AssetPack pack = new AssetPack(asset, info.mIsKeepInMemory);
 
-                        mDicAsstes[res.assetName] = pack;
-                        if (TempAbDic.ContainsKey(req.mAssetName))
+                        // An entry already cached for this asset (a second request before the
+                        // bundle arrived) is replaced without counting it again.
+                        if (TempAbDic.ContainsKey(req.mAssetName) && !mDicAsstes.ContainsKey(res.assetName))
                         {
                             TempAbDic[req.mAssetName].stckCount++;
                         }
-                        if (asset != null) {
+                        mDicAsstes[res.assetName] = pack;
+                        try {
+                            if (asset != null) {
 
-                            info.listener(asset);
+                                info.listener(asset);
+                            }
+                            else {
+                                info.listener(asset);
+                                Debug.LogError("资源加载错误：" + res.assetName);
+                            }
                         }
-                        else {
-                            info.listener(asset);
-                            Debug.LogError("资源加载错误：" + res.assetName);
+                        catch (Exception ce) {
+                            Debug.LogError("LoadAbFinish错误：" + ce);
                         }
                     }
+                }
+            }
+            else {
+                // The bundle did not load: each waiting caller gets null.
+                for (int i = 0; i < req.loadFinishListener.Count; ++i) {
+                    req.loadFinishListener[i].listener(null);
                 }
             }
 
@@ -765,8 +779,8 @@ public class ResMgr : MonoBehaviour {
         }
 
         /// <summary>
-        /// Turns true once the async load yields a bundle, which is then copied into
-        /// assetbundle_obj for LoadAbFinish.
+        /// Turns true once the async load ends; a bundle it yields is copied into assetbundle_obj
+        /// for LoadAbFinish, which hands null to the listeners when there is none.
         /// </summary>
         public bool IsDone {
             get {
@@ -784,7 +798,7 @@ public class ResMgr : MonoBehaviour {
                     }
                     else
                     {
-                        return false;
+                        return true;
                     }
                 }
                 else 

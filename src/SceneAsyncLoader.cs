@@ -15,14 +15,19 @@ public class SceneAsyncLoader : MonoBehaviour
     Tweener mTweener;
     private float loadingProgress;
     private bool CloudState = false;
+    private long maxProgress = 1;
 
     void Awake()
     {
 
     }
 
+    /// <summary>
+    /// Kept until the bar has loaded, so a max set before then still applies.
+    /// </summary>
     public void SetMaxProgress(long max)
     {
+        maxProgress = max;
         if (sliderProcess != null)
         {
             sliderProcess.maxValue = max;
@@ -86,6 +91,7 @@ public class SceneAsyncLoader : MonoBehaviour
                 LoadingSlider.transform.GetComponent<RectTransform>().localPosition = Vector2.zero;
                 sliderProcess = LoadingSlider.transform.Find("Slider").GetComponent<Slider>();
                 txtProcess = LoadingSlider.transform.Find("Process").GetComponent<Text>();
+                sliderProcess.maxValue = maxProgress;
                 LoadingSlider.SetActive(true);
             }, null, true, false);
             return;

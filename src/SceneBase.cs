@@ -71,14 +71,14 @@ public class SceneBase {
         {
             int index = mResGroups.Count;
 
-            CurTaskNum = cfg.keys.Count;
+            CurTaskNum = cfg != null ? cfg.keys.Count : 0;
 
             SceneMgr.Instance.Loader.SetMaxProgress(CurTaskNum + 1);
 
             SceneMgr.Instance.Loader.SetLoadingProgress(0);
 
-            // When the held group count already equals the key count, nothing is reloaded and only
-            // the progress bar is set.
+            // When the held group count already equals the key count (or there is no config),
+            // nothing is reloaded and the scene prefab loads at once.
             if (cfg != null && index != cfg.keys.Count)
             {
                 mResGroups.Clear();
@@ -116,6 +116,7 @@ public class SceneBase {
             else
             {
                 SceneMgr.Instance.Loader.SetLoadingProgress(index);
+                LoadedScene();
                 return;
             }
         }
@@ -175,7 +176,8 @@ public class SceneBase {
 
     void InitScene(GameObject CurSceneObj)
     {
-        if(CurSceneObj != null)
+        // An instance that still exists is kept, so entering again does not build a second one.
+        if(CurSceneObj != null && CurScene == null)
         {
             GameObject obj = GameObject.Instantiate(CurSceneObj) as GameObject;
             // Strips "(Clone)" so the instance name matches the prefab name, which is logged and

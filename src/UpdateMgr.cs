@@ -185,5 +185,8 @@ public class UpdateMgr : MonoBehaviour
     public void OnDestroy()
     {
         EventDispatcher.RemoveEventListener("START_UPDATE_INIT", StartUpdate);
+        EventDispatcher.RemoveEventListener("UPDATE_INIT_FINISH", UpdateFinish);
+        EventDispatcher.RemoveEventListener<object>("LUA_COMPLETE", OnLuaComplete);
+        EventDispatcher.RemoveEventListener("LOAD_ASSET_FINISH", OnLoadAssetFinish);
     }
 }

@@ -156,7 +156,7 @@ return table.unpack(r, 1, 13)");
         {
             bool done = false;
             var l = new LuaLoader();
-            l.AddLuaDataBundle("lua.unity3d", () => done = true);
+            l.AddLuaDataBundle("Lua.unity3d", () => done = true);
             TestEnv.Until(() => done, "lua bundle loaded");
             return l;
         };
@@ -181,6 +181,8 @@ return table.unpack(r, 1, 13)");
         Assert.Equal("disk", Text(ld.ReadFile("Foo/Bar")));
         ld.beZip = true;
         Assert.Equal("common", Text(ld.ReadFile("common/x")));
+        File.WriteAllText(data + "lua/bad.unity3d", "not a zip");
+        ld.AddBundle("lua/bad.unity3d");
 
         AppConst.LuaDebugMode = false;
         File.WriteAllText(data + "lua.unity3d", "not a zip");

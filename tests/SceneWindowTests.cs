@@ -51,7 +51,7 @@ public class SceneWindowTests : IDisposable
     static string Cfg(string groups) => "{\"resources\":[{\"name\":\"SceneRes\",\"path\":\"Scene\",\"isResourcesPath\":true},{\"name\":\"Gem\"}],\"groups\":[{\"sceneName\":\"Main\",\"isShowWait\":true,\"keys\":[\"SceneRes\"]}," + groups + "]}";
     bool Logged(string start) => log.Any(l => l.m.StartsWith(start));
 
-    // Boots as the start does (files "@x" go to a copy of Assets, others to the data folder) until Lua's GotoScene("Main") is done.
+    // Boots as the start does (files "@x" go to a copy of Assets, others to the data folder; null content deletes) until Lua's GotoScene("Main") is done.
     void Boot(params (string name, object content)[] files)
     {
         TestEnv.Boot(srv.Url);
@@ -60,7 +60,11 @@ public class SceneWindowTests : IDisposable
             foreach (string f in Directory.GetFiles(TestEnv.Assets, "*", SearchOption.AllDirectories))
                 Put(assets + f.Substring(TestEnv.Assets.Length), File.ReadAllBytes(f));
         foreach (var f in files)
-            Put(f.name[0] == '@' ? Path.Combine(assets, f.name.Substring(1)) : Path.Combine(Application.persistentDataPath, f.name), f.content as byte[] ?? Encoding.UTF8.GetBytes((string)f.content));
+        {
+            string path = f.name[0] == '@' ? Path.Combine(assets, f.name.Substring(1)) : Path.Combine(Application.persistentDataPath, f.name);
+            if (f.content == null) File.Delete(path);
+            else Put(path, f.content as byte[] ?? Encoding.UTF8.GetBytes((string)f.content));
+        }
         if (Directory.Exists(assets)) Engine.AssetsPath = assets;
         TestEnv.Until(() => SceneMgr.Instance.GetActiveScene()?.CurScene != null, "Main scene", 60);
     }
@@ -78,7 +82,7 @@ public class SceneWindowTests : IDisposable
         SystemInfo.processorCount = 2;
         string rows = File.ReadAllText(Path.Combine(TestEnv.Assets, "Resources/ResPathInfo.xml")).Replace("</Root>", "<Asset Path=\"T\" Flie=\"Box\" IsResources=\"true\"/><Asset Path=\"T\" Flie=\"Cap\" IsResources=\"True\"/></Root>");
         Boot(("@Resources/ResPathInfo.xml", rows), ("@Resources/T/Box.prefab", Pf("Box")), ("@Resources/T/Cap.prefab", Pf("Cap")),
-            ("@StreamingAssets/AbPathInfo.xml", Ab("Hero .prefab a1", "Icons .spriteatlas a1", "Gem .prefab a2", "Ice .prefab a3", "Orb .prefab a4")),
+            ("@StreamingAssets/AbPathInfo.xml", Ab("Hero .prefab a1", "Icons .spriteatlas a1", "Gem .prefab a2", "Ice .prefab a3", "Orb .prefab a4", "Bad .prefab a5")),
             ("@StreamingAssets/Android/a1", Zip("hero.prefab", Pf("Old"), "icons.spriteatlas", "")),
             ("@StreamingAssets/Android/a2", Zip("gem.prefab", Pf("Gem"))), ("@StreamingAssets/Android/a3", Zip("ice.prefab", Pf("Ice"))),
             ("@StreamingAssets/Android/a4", Zip("orb.prefab", Pf("Orb"))), ("Android/a1", Zip("hero.prefab", Pf("Hero"), "icons.spriteatlas", "")));
@@ -117,6 +121,11 @@ public class SceneWindowTests : IDisposable
         rm.Load("Gem", into("gem2"));
         Assert.True(obj("atlas") != null && !got.ContainsKey("gem2"));
         TestEnv.Until(() => got.ContainsKey("gem2"), "Gem reloaded");
+        rm.Load("Bad", into("bad"), null, false);
+        rm.Load("Bad", into("bad2"));
+        Assert.True(got.ContainsKey("bad") && got["bad"] == null);
+        TestEnv.Until(() => got.ContainsKey("bad2"), "missing bundle reported");
+        Assert.Null(got["bad2"]);
 
         rm.ForceReleaseRes();
         rm.Load("Icons", into("atlas"));
@@ -125,19 +134,22 @@ public class SceneWindowTests : IDisposable
         Assert.True(rm.GetSceneGroupCfg("Main") == null && rm.SentiWords == null);
     }
 
-    // Job 2: from the start Lua's GotoScene("Main") builds Main; a bundle scene then loads with the bar and replaces it.
+    // Job 2: from the start Lua's GotoScene("Main") builds Main (its bar and a group from bundles); a bundle scene then loads with the bar and replaces it.
     [Fact]
     public void GotoSceneLoadsGroupsAndReplacesScene()
     {
-        Boot(("SceneConfig.json", Cfg("{\"sceneName\":\"Far\",\"isShowWait\":true,\"keys\":[\"SceneRes\",\"Gem\"]}")),
-            ("AbPathInfo.xml", Ab("Gem .spriteatlas a2", "Far .prefab a2")), ("Android/a2", Zip("Gem.spriteatlas", "", "far.prefab", Pf("Far"))));
+        string res = Path.Combine(TestEnv.Assets, "Resources");
+        Boot(("SceneConfig.json", Cfg("{\"sceneName\":\"Far\",\"isShowWait\":true,\"keys\":[\"SceneRes\",\"Gem\"]}").Replace("[\"SceneRes\"]", "[\"SceneRes\",\"Ice\"]").Replace("{\"name\":\"Gem\"}", "{\"name\":\"Gem\"},{\"name\":\"Ice\"}")),
+            ("@Resources/ResPathInfo.xml", File.ReadAllText(Path.Combine(res, "ResPathInfo.xml")).Replace("<Asset Path=\"UI\" Flie=\"LoadingSlider\" IsResources=\"true\"/>", "")),
+            ("AbPathInfo.xml", Ab("Gem .spriteatlas a2", "Far .prefab a2", "Ice .spriteatlas a3", "LoadingSlider .prefab ui")), ("Android/a2", Zip("Gem.spriteatlas", "", "far.prefab", Pf("Far"))),
+            ("Android/a3", Zip("ice.spriteatlas", "")), ("Android/ui", Zip("loadingslider.prefab", File.ReadAllText(Path.Combine(res, "UI/LoadingSlider.prefab")))));
         var sm = SceneMgr.Instance;
         GameObject main = sm.SceneHolder.GetChild(0).gameObject, bar = sm.Loader.transform.GetChild(0).gameObject;
         Func<string> text = () => bar.transform.Find("Process").GetComponent<Text>().text;
         Func<float> max = () => bar.transform.Find("Slider").GetComponent<Slider>().maxValue;
         Assert.Equal(("Main", 1), (main.name, sm.SceneHolder.childCount));
         Assert.True(Logged("Lua event:\tLOAD_SCENE_FINISH_CALLLUA\tMain"));
-        Assert.Equal(("100.00%", 2f, false), (text(), max(), bar.activeSelf));
+        Assert.Equal(("100.00%", 3f, false), (text(), max(), bar.activeSelf));
 
         WindowManager.Instance.ShowTips("tip", 100);
         sm.GotoScene("Far");
@@ -154,6 +166,11 @@ public class SceneWindowTests : IDisposable
         Assert.Equal(("100.00%", false), (text(), bar.activeSelf));
         Assert.True(sm.GetScene("Main") == null && sm.GetScene("Far") == sm.GetActiveScene() && !sm.IsScene("Main"));
         Assert.IsType<UnityEngine.U2D.SpriteAtlas>(sm.GetActiveScene().GetScenemResbyGroups("Gem"));
+        GameObject far = sm.GetActiveScene().CurScene;
+        sm.GetActiveScene().Enter(null);
+        TestEnv.Until(() => log.Count(l => l.m.StartsWith("Lua event:\tLOAD_SCENE_FINISH_CALLLUA\tFar")) == 2, "Far entered again");
+        Engine.Step();
+        Assert.True(sm.SceneHolder.childCount == 1 && sm.GetActiveScene().CurScene == far);
         sm.GotoScene("Far");
         Assert.False(sm.HasSceneLoading);
         Input.PressKey(KeyCode.Escape);
@@ -204,6 +221,10 @@ public class SceneWindowTests : IDisposable
         Engine.Step();
         Assert.True(sm.SceneHolder != null && sm.WindowsHolder != null && sm.TopWindowsHolder != null);
         Assert.Equal((0, 0, 0), (sm.SceneHolder.childCount, sm.WindowsHolder.childCount, sm.TopWindowsHolder.childCount));
+
+        // Without SceneConfig the preload still finishes and Main loads with no groups.
+        Boot(("@StreamingAssets/SceneConfig.json", null));
+        Assert.True(Logged("[预加载资源组配置错误]") && Logged("错误，该场景没有配置文件：Main"));
     }
 
     // Job 3: ShowWindow builds the window on its layer (OnCreate, end callback, Show after the fade); close, destroy, close all.

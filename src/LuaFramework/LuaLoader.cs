@@ -22,9 +22,9 @@ namespace LuaFramework
             if (File.Exists(fileName))
             {
                 AssetBundle bundle = AssetBundle.LoadFromMemory(File.ReadAllBytes(fileName));
-                bundle.GetAllAssetNames();
                 if (bundle != null)
                 {
+                    bundle.GetAllAssetNames();
                     // For example, "lua/lua_common.unity3d" is registered as "lua_common".
                     bundleName = bundleName.Replace("lua/", "").Replace(".unity3d", "");
                     AddSearchBundle(bundleName.ToLower(), bundle);
@@ -40,7 +40,7 @@ namespace LuaFramework
             luaDataBundle.Clear();
             // 先判断外部的CDN目录下有没有，
             // 如果有就从外部加载
-            if (File.Exists(GameSetting.DataPath + bundleName))
+            if (File.Exists(GameSetting.DataPath + bundleName.ToLower()))
             {
                 string url = "file:///" + GameSetting.DataPath + bundleName.ToLower();
                 Debuger.Log("从外部加载 Lua data url is:" + url);
@@ -198,6 +198,9 @@ namespace LuaFramework
             {
 
                 AssetBundle bundle = AssetBundle.LoadFromMemory(bytes);
+                // An unreadable bundle loads as null and takes the error path below.
+                if (bundle == null)
+                    throw new InvalidDataException("Lua Bundle 无法读取");
                 CoroutineManager.StartCoroutine(IInitBundle(bundle));
 
             }
