@@ -161,12 +161,12 @@ public class BatteryAndNet : MonoBehaviour
     {
         batterySlider.value = val;
         batteryAmount.text = val.ToString();
-        // Values from 50 to 69 fall through to red, like values below 30.
+        // 70 and up is green, 30 to 69 yellow, below 30 red.
         if (val >= 70)
         {
             battryImage.color = Color.green;
         }
-        else if (val < 50 && val >= 30)
+        else if (val >= 30)
         {
             battryImage.color = Color.yellow;
         }

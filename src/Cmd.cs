@@ -69,7 +69,7 @@ public class Cmd
     public const string ON_SDK_SHARE_BCAK = "ON_SDK_SHARE_BCAK";  // 分享回来
 
     //点击登录
-    public const string ON_SDK_LOGIN_BCAK = "ON_SDK_SHARE_BCAK";  // 分享回来
+    public const string ON_SDK_LOGIN_BCAK = "ON_SDK_LOGIN_BCAK";  // 登录回来
 
     /// <summary>
     /// Listeners compare against this exact string, with no prefix or suffix.

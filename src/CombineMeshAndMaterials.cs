@@ -47,6 +47,11 @@ public class CombineMeshAndMaterials : MonoBehaviour
         // Uses 10 px padding and a 1024 max size. Rects come back in 0 to 1 UV space, one per
         // texture and in the same order.
         Rect[] rects = tex.PackTextures(textures, 10, 1024);
+        // The uncompressed copies are only needed for packing.
+        foreach (Texture2D temp in textures)
+        {
+            Destroy(temp);
+        }
 
         for (int i = 0; i < meshFilters.Length; i++)
         {
@@ -73,14 +78,14 @@ public class CombineMeshAndMaterials : MonoBehaviour
             mesh.uv = uvs;
 
             combine[i].mesh = mesh;
-            combine[i].transform = meshFilters[i].transform.localToWorldMatrix;
+            combine[i].transform = transform.worldToLocalMatrix * meshFilters[i].transform.localToWorldMatrix;
             // Children are hidden so that only the merged mesh draws.
             meshFilters[i].gameObject.SetActive(false);
         }
 
         Mesh m = new Mesh();
-        // Merging into one submesh matches the single material. Each child's world matrix is
-        // applied.
+        // Merging into one submesh matches the single material. Each child's matrix relative to
+        // this object is applied, since the merged mesh draws under this transform.
         m.CombineMeshes(combine, true, true);
         meshFilter.mesh = m;
     }

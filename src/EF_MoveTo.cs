@@ -22,8 +22,9 @@ public class EF_MoveTo : MonoBehaviour
             if (info.IsName("Base Layer.coin_my")||info.IsName("Base Layer.coin_other"))
             {
                 // Set goal before move is true. The object destroys itself when the 0.5 s tween
-                // ends.
+                // ends; move is cleared so the flight starts once.
                 transform.DOMove(goal.transform.position,0.5f).OnComplete(destroy);
+                move = false;
             }
         }
     }

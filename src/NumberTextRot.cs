@@ -60,19 +60,19 @@ public class NumberTextRot : MonoBehaviour
              charArr = v.ToString().ToCharArray(0, v.ToString().Count());
         }
        
-        // After reversing, slot 0 gets the last kept character and unused slots get "0". For
-        // example, 42 gives "2", "4", "0"...
+        // After reversing, the last slot (lowest place) gets the last kept character and unused
+        // high slots get "0". For example, 42 in three slots gives "0", "4", "2".
         System.Array.Reverse(charArr);
        string  reverValue = new string(charArr);
         for (int i = 0; i < _unactiveNumbers.Count; i++)
         {
             if (i < reverValue.Count())
             {
-                _unactiveNumbers[i].text = reverValue[i] + "";
+                _unactiveNumbers[_unactiveNumbers.Count - 1 - i].text = reverValue[i] + "";
             }
             else
             {
-                _unactiveNumbers[i].text = "0";
+                _unactiveNumbers[_unactiveNumbers.Count - 1 - i].text = "0";
             }
         }
       

@@ -73,8 +73,9 @@ public class SenticasWords : MonoBehaviour
             if (input2.Contains(item) && !item.Equals(""))
             {
                 WindowManager.Instance.ShowDialog("该昵称不符合规范，请重新输入");
-                // Clears the field once per matching word, and the dialog shows each time.
+                // The first matching word clears the field and shows the dialog once.
                 transform.GetComponent<TMP_InputField>().text = "";
+                break;
             }
 
         }

@@ -32,7 +32,8 @@ public class UIPolygon : Image
 
 	public override bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera)
 	{
-		// Needs a non-null eventCamera to bring the point into the collider's world space.
-		return polygon.OverlapPoint((Vector2)eventCamera.ScreenToWorldPoint(screenPoint));
+		// The eventCamera brings the point into the collider's world space; on a screen space
+		// overlay canvas it is null and the screen point is already there.
+		return polygon.OverlapPoint(eventCamera == null ? screenPoint : (Vector2)eventCamera.ScreenToWorldPoint(screenPoint));
 	}
 }

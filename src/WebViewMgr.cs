@@ -11,14 +11,17 @@ public class WebViewMgr : MonoBehaviour
     private void Awake()
     {
         Instance = this;
-        // WebView is assigned only when the child is created here. If a WebViewGo child already
-        // exists, every method below does nothing.
+        // A WebViewGo child that already exists (set up in a prefab or scene) is used as it is.
         if (transform.Find("WebViewGo")==null )
         {
             GameObject go = new GameObject("WebViewGo");
             go.transform.SetParent(transform);
             WebView = go.AddComponent<ULiteWebView>();
         }     
+        else
+        {
+            WebView = transform.Find("WebViewGo").GetComponent<ULiteWebView>();
+        }
     }
     /// <summary>
     /// url 需要以http开头

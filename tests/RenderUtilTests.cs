@@ -62,6 +62,7 @@ public class RenderUtilTests : IDisposable
         TestEnv.Reset();
         Gizmos.Drawn.Clear();
         var root = new GameObject("combo");
+        root.transform.position = new Vector3(5, 0, 0);
         var colors = new[] { Color.red, Color.blue };
         var kids = new GameObject[2];
         var quad = new Mesh
@@ -82,7 +83,7 @@ public class RenderUtilTests : IDisposable
         Mesh m = root.GetComponent<MeshFilter>().mesh;
         var atlas = (Texture2D)root.GetComponent<MeshRenderer>().sharedMaterial.mainTexture;
         Assert.Equal(8, m.vertices.Length);
-        Assert.True(m.vertices[5] == new Vector3(11, 0, 0));
+        Assert.True(m.vertices[5] == new Vector3(6, 0, 0));
         Assert.Equal(new[] { 0, 1, 2, 2, 1, 3, 4, 5, 6, 6, 5, 7 }, m.triangles);
         Assert.Equal(new Vector2(1, 1), quad.uv[3]);
         for (int i = 0; i < 2; i++)
@@ -110,7 +111,7 @@ public class RenderUtilTests : IDisposable
         ani.Play("coin_my");
         Transform ct = coin.transform;
         TestEnv.Until(() => coin == null, "coin destroyed", 30);
-        Assert.InRange(ct.position.x, 3, 6);
+        Assert.True(ct.position == new Vector3(6, 0, 0));
 
         MeshRenderer mr;
         SkinnedMeshRenderer sr;

@@ -203,7 +203,7 @@ public class SdkTests
         Assert.Equal((7, "u2"), (ChannelInfo.channelCode, ChannelInfo.ReferrerID));
     }
 
-    // Job 4: calls reach the created view in order; an existing WebViewGo child disables them.
+    // Job 4: calls reach the created view in order; an existing WebViewGo child is used as it is.
     [Fact]
     public void WebViewShowsLoadsAndForwardsInOrder()
     {
@@ -222,7 +222,7 @@ public class SdkTests
         own.AddComponent<WebViewMgr>().OpenWebUrl("http://127.0.0.1/page");
         WebViewMgr.Instance.CloseWeb("1");
         Assert.Equal(1, own.transform.childCount);
-        Assert.Empty(kept.Calls);
+        Assert.Equal(new[] { "Show", "LoadUrl http://127.0.0.1/page", "Close 1" }, kept.Calls);
     }
 
     // Job 5: battery every 10 s and network every 2 s set the bound UI.
@@ -252,7 +252,7 @@ public class SdkTests
         frames(1);
         Assert.Equal((80f, "80", Color.green), (b.batterySlider.value, b.batteryAmount.text, b.battryImage.color));
         Assert.Equal((b.WiFiImages[0], "20ms", Color.green, false), (b.NetWorkType.sprite, b.PingText.text, b.PingText.color, b.NetWaringTips.gameObject.activeSelf));
-        foreach (var (level, colour) in new[] { ("40", Color.yellow), ("60", Color.red), ("x", Color.red) })
+        foreach (var (level, colour) in new[] { ("40", Color.yellow), ("60", Color.yellow), ("x", Color.yellow) })
         {
             string before = b.batteryAmount.text;
             battery = level + "|1";

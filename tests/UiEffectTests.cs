@@ -95,6 +95,8 @@ public class UiEffectTests
         Assert.Empty(image.builtVertices);
         Assert.Equal(new[] { "poly" }, Hits(70, 70));
         Assert.Empty(Hits(130, 130));
+        canvas.GetComponent<Canvas>().worldCamera = null;
+        Assert.Equal(new[] { "poly" }, Hits(70, 70));
 
         var line = new Line(12, 3);
         Assert.Equal(new[] { 12, 29, 18 }, new[] { line.StartVertexIndex, line.EndVertexIndex, line.VertexCount });
@@ -170,13 +172,13 @@ public class UiEffectTests
         float Y(Text t) => t.transform.localPosition.y;
         rot.SetNumber(42);
         Engine.Step(0.25f);
-        Assert.InRange(Y(shown[0]), 1, 39);
-        TestEnv.Until(() => Y(spare[0]) == 0 && Y(shown[0]) == -40, "digits swap");
-        Assert.Equal(new[] { "2", "4" }, new[] { spare[0].text, spare[1].text });
-        Assert.Equal(new[] { 0f, -40, 0, -40 }, new[] { Y(spare[1]), Y(shown[1]), Y(shown[2]), Y(spare[2]) });
+        Assert.InRange(Y(shown[2]), 1, 39);
+        TestEnv.Until(() => Y(spare[2]) == 0 && Y(shown[2]) == -40, "digits swap");
+        Assert.Equal(new[] { "0", "4", "2" }, spare.Select(t => t.text));
+        Assert.Equal(new[] { 0f, -40, 0, -40 }, new[] { Y(spare[1]), Y(shown[1]), Y(shown[0]), Y(spare[0]) });
         rot.SetNumber(43);
-        TestEnv.Until(() => Y(shown[0]) == 0 && Y(spare[0]) == -40, "digit swaps back");
-        Assert.Equal("3", shown[0].text);
+        TestEnv.Until(() => Y(shown[2]) == 0 && Y(spare[2]) == -40, "digit swaps back");
+        Assert.Equal("3", shown[2].text);
         Assert.Equal(0, Y(spare[1]));
     }
 

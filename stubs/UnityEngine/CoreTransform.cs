@@ -48,6 +48,15 @@ namespace UnityEngine
             return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
         }
         public Matrix4x4 localToWorldMatrix => new Matrix4x4(position, lossyScale);
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Vector3 s = lossyScale, p = position;
+                var inv = new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
+                return new Matrix4x4(new Vector3(-p.x * inv.x, -p.y * inv.y, -p.z * inv.z), inv);
+            }
+        }
         public void Translate(Vector3 translation) => position += translation;
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
@@ -134,5 +143,7 @@ namespace UnityEngine
         public Vector3 translation, scale;
         public Matrix4x4(Vector3 translation, Vector3 scale) { this.translation = translation; this.scale = scale; }
         public Vector3 MultiplyPoint3x4(Vector3 p) => translation + new Vector3(p.x * scale.x, p.y * scale.y, p.z * scale.z);
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) =>
+            new Matrix4x4(a.MultiplyPoint3x4(b.translation), new Vector3(a.scale.x * b.scale.x, a.scale.y * b.scale.y, a.scale.z * b.scale.z));
     }
 }
