@@ -182,6 +182,9 @@ public class HttpUtil
             // Report -2, then rethrow. The exception ends the coroutine, so nothing below runs.
             throw;
         }
+        // A server that ignores the range sends the whole file, so the partial copy is dropped.
+        if (resp.StatusCode != HttpStatusCode.PartialContent)
+            fs.SetLength(0);
         Stream stream = resp.GetResponseStream();
         int bufSize = 1024 * 1024 * 4;
         byte[] buffer = new byte[bufSize];

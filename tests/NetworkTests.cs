@@ -359,6 +359,7 @@ return { ['1'] = 1 }";
         var lua = new LuaState();
         int cut = 1, unsized = 1;
         string nolen = Path.Combine(data, "nolen.txt");
+        File.WriteAllText(nolen + ".tmp", "part");
         HttpUtil.DownFileResumeFromBreakPoint(srv.Url + "/short", Path.Combine(data, "short.txt"), c => cut = c, null);
         HttpUtil.DownFileResumeFromBreakPoint(srv.Url + "/nolen", nolen, c => unsized = c, null);
         TestEnv.Until(() => cut != 1 && unsized != 1, "cut and unsized downloads");
