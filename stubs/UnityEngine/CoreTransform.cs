@@ -52,9 +52,8 @@ namespace UnityEngine
         {
             get
             {
-                Vector3 s = lossyScale, p = position;
-                var inv = new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
-                return new Matrix4x4(new Vector3(-p.x * inv.x, -p.y * inv.y, -p.z * inv.z), inv);
+                Vector3 s = lossyScale;
+                return new Matrix4x4(InverseTransformPoint(Vector3.zero), new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z));
             }
         }
         public void Translate(Vector3 translation) => position += translation;
