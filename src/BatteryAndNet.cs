@@ -152,12 +152,12 @@ public class BatteryAndNet : MonoBehaviour
             string[] str = data.Split('|');
             if (NumUtil.IsNumber(str[0]))
             {
-                SetBattleLevel(int.Parse(str[0]));
+                SetBatteryLevel(int.Parse(str[0]));
             }
         }
     }
 
-    void SetBattleLevel(int val)
+    void SetBatteryLevel(int val)
     {
         batterySlider.value = val;
         batteryAmount.text = val.ToString();

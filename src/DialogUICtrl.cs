@@ -74,9 +74,9 @@ public class DialogUICtrl : UIBase
             close.gameObject.SetActive(true);
             LeftButton.onClick.AddListener(() =>
             {
-                System.Action canceCall = (System.Action)msg[2];
+                System.Action cancelCall = (System.Action)msg[2];
                 CloseWindow();
-                canceCall();
+                cancelCall();
             });
         }
         else

@@ -146,8 +146,8 @@ public class NumUtil
         Regex twoMin = new Regex(@"[0-9]*[-][0-9]*[-][0-9]*");
         string realNum = @"^([-]|[.]|[-.]|[0-9])[0-9]*[.]*[0-9]+$";
         string intNum = @"^([-]|[0-9])[0-9]*$";
-        Regex aa = new Regex("(" + realNum + ")|(" + intNum + ")");
-        if (notNumberRegex.IsMatch(strNumber) || twoDot.IsMatch(strNumber) || twoMin.IsMatch(strNumber) || !aa.IsMatch(strNumber))
+        Regex numberRegex = new Regex("(" + realNum + ")|(" + intNum + ")");
+        if (notNumberRegex.IsMatch(strNumber) || twoDot.IsMatch(strNumber) || twoMin.IsMatch(strNumber) || !numberRegex.IsMatch(strNumber))
         {
             return false;
         }
@@ -186,12 +186,12 @@ public class NumUtil
         // count.
         byte[] byteArray = Encoding.Default.GetBytes(text);
         string[] strArray = text.Split('/');
-        int num2 = 0;
+        int slashCount = 0;
 
         if (strArray.Length > 1)
-            num2 = strArray.Length - 1;
+            slashCount = strArray.Length - 1;
 
-        return byteArray.Length - (26 * num2);
+        return byteArray.Length - (26 * slashCount);
     }
 
     public static int GetUTF8Length(string text)

@@ -85,10 +85,10 @@ public class ParaSocket : MonoBehaviour
         int len = SocketStatuList.Count;
         for (int i = 0; i < len; i++)
         {
-            SocketStatu client = SocketStatuList[i];
-            if (client.socketName == socketName)
+            SocketStatu statu = SocketStatuList[i];
+            if (statu.socketName == socketName)
             {
-                return client;
+                return statu;
             }
         }
         return null;
@@ -96,10 +96,10 @@ public class ParaSocket : MonoBehaviour
 
     public void RemoveStatue(string socketName)
     {
-        SocketStatu client = this.getStatue(socketName);
-        if (client != null)
+        SocketStatu statu = this.getStatue(socketName);
+        if (statu != null)
         {
-            SocketStatuList.Remove(client);
+            SocketStatuList.Remove(statu);
         }
     }
 
@@ -114,17 +114,16 @@ public class ParaSocket : MonoBehaviour
     /// Reuses an existing client with the same name, so a repeat call only reconnects. The ip, port
     /// and path passed here are then ignored.
     /// </summary>
-    public void StartConnect(string userName, string ip, int port,string path = "")
+    public void StartConnect(string socketName, string ip, int port,string path = "")
     {
-        SocketClient client = getClient(userName);
+        SocketClient client = getClient(socketName);
         if(null == client)
         {
-            SocketInfo info = new SocketInfo(userName, ip, port,path);
+            SocketInfo info = new SocketInfo(socketName, ip, port,path);
             // addStatu skips duplicate names, so the client is always tied to the one status entry
             // kept for this name.
-            addStatu(userName);
-            SocketStatu Social = getStatue(userName);
-            client = SocketListManager.addSocket(userName, info, Social);
+            addStatu(socketName);
+            client = SocketListManager.addSocket(socketName, info, getStatue(socketName));
         }
         client.connect();
     }
@@ -142,17 +141,17 @@ public class ParaSocket : MonoBehaviour
     public void StopAllSocketAdditionThis(string socketname)
     {
         int length = SocketListManager.arrSocket.Count;
-        List<string> ae = new List<string>();
+        List<string> names = new List<string>();
 
         for (int i = 0; i < length; i++)
         {
             SocketClient client = SocketListManager.arrSocket[i];
             if (client != null && client.info != null && client.info.socketName != socketname)
             {
-                ae.Add(client.info.socketName);
+                names.Add(client.info.socketName);
             }
         }
-        foreach (var item in ae)
+        foreach (var item in names)
         {
             StopConnect(item);
         }
@@ -168,23 +167,23 @@ public class ParaSocket : MonoBehaviour
         SocketListManager.removeAllSocket();
     }
 
-    public HandlerInfo getHandlerInfoByName(string socketName)
+    public HandlerInfo getHandlerInfoByName(string className)
     {
-        return SocketConfigMgr.getHandlerInfoByName(socketName);
+        return SocketConfigMgr.getHandlerInfoByName(className);
     }
 
     /// <summary>
     /// Returns the first match on both socket name and cmdID. A later duplicate registration is
     /// never found here.
     /// </summary>
-    public HandlerInfo getHandlerInfo(string soketName, uint cmdID)
+    public HandlerInfo getHandlerInfo(string socketName, uint cmdID)
     {
 
         int len = SocketConfigMgr.handlers.Count;
         for (int i = 0; i < len; i++)
         {
             HandlerInfo handlerInfo = SocketConfigMgr.handlers[i];
-            if (handlerInfo.socketName == soketName)
+            if (handlerInfo.socketName == socketName)
             {
                 if (handlerInfo.cmdID == cmdID)
                 {

@@ -12,7 +12,7 @@ public class ResMgr : MonoBehaviour {
     /// <summary>
     /// 资源缓存
     /// </summary>
-    Dictionary<string, AssetPack> mDicAsstes = new Dictionary<string, AssetPack>();
+    Dictionary<string, AssetPack> mDicAssets = new Dictionary<string, AssetPack>();
 
     /// <summary>
     /// 正在加载的队列
@@ -24,13 +24,13 @@ public class ResMgr : MonoBehaviour {
     /// </summary>
     Queue<ABReqInfo> mLoadWait = new Queue<ABReqInfo>();
 
-    int mValidprocessorConut;
+    int mValidProcessorCount;
     Dictionary<string, ResInfo> resIniDic = new Dictionary<string, ResInfo>();
 
     Dictionary<string, AbInfo> abInfoDic = new Dictionary<string, AbInfo>();
 
     /// <summary>
-    /// Loaded bundles by bundle name. stckCount counts cache entries served from each bundle, and
+    /// Loaded bundles by bundle name. refCount counts cache entries served from each bundle, and
     /// UnLoadAB unloads a bundle once it drops to zero.
     /// </summary>
     Dictionary<string, ABReqInfo> TempAbDic = new Dictionary<string, ABReqInfo>();
@@ -56,9 +56,9 @@ public class ResMgr : MonoBehaviour {
         Instance = this;
         // Parallel async bundle loads are capped at the processor count clamped to 1..8; e.g. 4
         // cores allow 4, 12 cores allow 8.
-        mValidprocessorConut = SystemInfo.processorCount;
-        mValidprocessorConut = mValidprocessorConut < 1 ? 1 : mValidprocessorConut;
-        mValidprocessorConut = mValidprocessorConut > 8 ? 8 : mValidprocessorConut;
+        mValidProcessorCount = SystemInfo.processorCount;
+        mValidProcessorCount = mValidProcessorCount < 1 ? 1 : mValidProcessorCount;
+        mValidProcessorCount = mValidProcessorCount > 8 ? 8 : mValidProcessorCount;
         // Folder name for bundles under the data and streaming paths.
         TarAbPath = "Android";
     }
@@ -223,7 +223,7 @@ public class ResMgr : MonoBehaviour {
                 }
             }
         }
-        while (mLoadIn.Count < mValidprocessorConut && mLoadWait.Count != 0) {
+        while (mLoadIn.Count < mValidProcessorCount && mLoadWait.Count != 0) {
             var req = mLoadWait.Dequeue();
             mLoadIn.Add(req);
             req.DoAsync();
@@ -333,15 +333,15 @@ public class ResMgr : MonoBehaviour {
             // Attribute names must match the generated file exactly, including "Flie"; a missing
             // attribute throws.
             var tPath = tNode.Attributes["Path"].Value;
-            var tfliename = tNode.Attributes["Flie"].Value;
+            var tFileName = tNode.Attributes["Flie"].Value;
             var tIsResources = tNode.Attributes["IsResources"].Value;
-            ResInfo tInfo = new ResInfo(tfliename, tPath, tIsResources);
+            ResInfo tInfo = new ResInfo(tFileName, tPath, tIsResources);
             // For duplicate names the first entry is kept and the rest are only logged.
-            if (resIniDic.ContainsKey(tfliename)) {
-                Debuger.LogError("存在相同名字的资源，请检查：" + tfliename);
+            if (resIniDic.ContainsKey(tFileName)) {
+                Debuger.LogError("存在相同名字的资源，请检查：" + tFileName);
             }
             else {
-                resIniDic.Add(tfliename, tInfo);
+                resIniDic.Add(tFileName, tInfo);
             }
         }
         
@@ -361,8 +361,8 @@ public class ResMgr : MonoBehaviour {
                 type = typeof(object);
             // A cache hit is served at once whatever isAsync says, and the keep flag from the
             // first load stays.
-            if (mDicAsstes.ContainsKey(assetName) && mDicAsstes[assetName] != null) {
-                listener?.Invoke(mDicAsstes[assetName].asset);
+            if (mDicAssets.ContainsKey(assetName) && mDicAssets[assetName] != null) {
+                listener?.Invoke(mDicAssets[assetName].asset);
                 return;
             }
             ResInfo resInfo = GetResInfo(assetName);
@@ -462,7 +462,7 @@ public class ResMgr : MonoBehaviour {
         // e.g. path "UI" and asset "Login" load "UI/Login" from Resources.
         var asset = Resources.Load(resIniDic[assetName].path + "/" + assetName, type);
         AssetPack pack = new AssetPack(asset, isKeepInMemory);
-        mDicAsstes[assetName] = pack;
+        mDicAssets[assetName] = pack;
         if (listener != null)
         {
             listener(asset);
@@ -504,11 +504,11 @@ public class ResMgr : MonoBehaviour {
 
                         // An entry already cached for this asset (a second request before the
                         // bundle arrived) is replaced without counting it again.
-                        if (TempAbDic.ContainsKey(req.mAssetName) && !mDicAsstes.ContainsKey(res.assetName))
+                        if (TempAbDic.ContainsKey(req.mAssetName) && !mDicAssets.ContainsKey(res.assetName))
                         {
-                            TempAbDic[req.mAssetName].stckCount++;
+                            TempAbDic[req.mAssetName].refCount++;
                         }
-                        mDicAsstes[res.assetName] = pack;
+                        mDicAssets[res.assetName] = pack;
                         try {
                             if (asset != null) {
 
@@ -544,10 +544,10 @@ public class ResMgr : MonoBehaviour {
     /// <summary>
     /// 异步加载ab包中的资源
     /// </summary>
-    IEnumerator LoadAbAsync(AssetBundle ab, string asstName, List<Action<object>> listener, bool isKeepInMemory) {
+    IEnumerator LoadAbAsync(AssetBundle ab, string assetName, List<Action<object>> listener, bool isKeepInMemory) {
         AssetBundleRequest areq = null;
-        if (GetAbInfo(asstName) != null) {
-            areq = ab.LoadAssetAsync(GetAbInfo(asstName).fullName);
+        if (GetAbInfo(assetName) != null) {
+            areq = ab.LoadAssetAsync(GetAbInfo(assetName).fullName);
         }
 
         yield return areq;
@@ -555,7 +555,7 @@ public class ResMgr : MonoBehaviour {
         try {
             if (areq != null) {
                 AssetPack pack = new AssetPack(areq.asset, isKeepInMemory);
-                mDicAsstes[asstName] = pack;
+                mDicAssets[assetName] = pack;
                 for (int i = 0; i < listener.Count; ++i) {
                     if (listener[i] != null) {
                         listener[i](areq.asset);
@@ -584,7 +584,7 @@ public class ResMgr : MonoBehaviour {
         // next ReleaseAsset unless it is called again.
         mOldRes.Clear();
 
-        foreach (var k in mDicAsstes)
+        foreach (var k in mDicAssets)
         {
             if (!k.Value.isKeepInMemory)
             {
@@ -623,8 +623,8 @@ public class ResMgr : MonoBehaviour {
     /// </summary>
     void UnLoadAsset() {
         foreach (var key in mOldRes) {
-            if (mDicAsstes.ContainsKey(key)) {
-                if (!mDicAsstes[key].isKeepInMemory)
+            if (mDicAssets.ContainsKey(key)) {
+                if (!mDicAssets[key].isKeepInMemory)
                 {
                     AbInfo abInfo = GetAbInfo(key);
 
@@ -633,10 +633,10 @@ public class ResMgr : MonoBehaviour {
 
                         // One decrement per released entry, matching the increment made when the
                         // entry was cached in LoadAbFinish.
-                        TempAbDic[abInfo.abName].stckCount -= 1;
+                        TempAbDic[abInfo.abName].refCount -= 1;
                     }
 
-                    mDicAsstes.Remove(key);
+                    mDicAssets.Remove(key);
                     Debuger.Log("释放资源：" + key);
                 }
             }
@@ -651,7 +651,7 @@ public class ResMgr : MonoBehaviour {
         Queue<string> temp_AbQue = new Queue<string>();
 
         foreach (var key in TempAbDic) {
-            if (key.Value.stckCount <= 0) {
+            if (key.Value.refCount <= 0) {
                 temp_AbQue.Enqueue(key.Key);
             }
         }
@@ -702,7 +702,7 @@ public class ResMgr : MonoBehaviour {
     /// </summary>
     public void ForceReleaseRes()
     {
-        mDicAsstes.Clear();
+        mDicAssets.Clear();
         mLoadIn.Clear();
         mLoadWait.Clear();
         abInfoDic.Clear();
@@ -736,7 +736,7 @@ public class ResMgr : MonoBehaviour {
         /// <summary>
         /// 引用次数
         /// </summary>
-        public int stckCount = 0;
+        public int refCount = 0;
 
         /// <summary>
         /// ab包资源

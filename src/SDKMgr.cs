@@ -381,10 +381,10 @@ public class SDKMgr : MonoBehaviour
 
 	public string GetDeviceName()
 	{
-		string deviceModel2 = "null";
+		string deviceModel = "null";
 		if (SystemInfo.deviceModel != null)
 		{
-			deviceModel2 = SystemInfo.deviceModel.ToString();
+			deviceModel = SystemInfo.deviceModel.ToString();
 		}
 
 		string _deviceName = "null";//设备名称 
@@ -394,7 +394,7 @@ public class SDKMgr : MonoBehaviour
 		}
 
 		// Format is "model/type/name", with "null" in place of a missing part.
-		return deviceModel2 + "/" + SystemInfo.deviceType.ToString() + "/" + _deviceName;
+		return deviceModel + "/" + SystemInfo.deviceType.ToString() + "/" + _deviceName;
 	}
 
 	public int GetTerminal()

@@ -14,7 +14,7 @@ public class SceneBase {
     private int CurTaskNum;
     private int TempTaskNum;
     private object mParam;
-    private bool SceneIsKeepMenmory = true;
+    private bool SceneIsKeepMemory = true;
 
     public string SceneName { get; set; }
 
@@ -53,7 +53,7 @@ public class SceneBase {
 
             isLoadingShowWait = cfg.isShowWait;
 
-            SceneIsKeepMenmory = cfg.isKeepInMemory;
+            SceneIsKeepMemory = cfg.isKeepInMemory;
         }
         else
         {
@@ -142,7 +142,7 @@ public class SceneBase {
             InitScene(Obj as GameObject);
             OnFinished();
 
-        }, typeof(GameObject), true, SceneIsKeepMenmory);
+        }, typeof(GameObject), true, SceneIsKeepMemory);
     }
 
     /// <summary>

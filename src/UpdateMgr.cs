@@ -66,13 +66,13 @@ public class UpdateMgr : MonoBehaviour
             }
             else
             {
-                CheackCloseOpenLogo();
+                CheckCloseOpenLogo();
             }
 
         }, null, true, false);
     }
 
-    void CheackCloseOpenLogo()
+    void CheckCloseOpenLogo()
     {
         StartCoroutine(DestroyOpenLogo());
     }

@@ -178,7 +178,7 @@ return { ['1'] = 1 }";
         {
             srv.Send(pkt, at, n, SocketFlags.None);
             at += n;
-            r.readSoket(c);
+            r.readSocket(c);
             TestEnv.Until(() => r.Idle, "piece read");
             if (at < pkt.Length) Assert.Equal(at, r.Buf.Length);
         }
@@ -186,7 +186,7 @@ return { ['1'] = 1 }";
         Assert.Equal(pkt, ps.getStatue("r").ListBuffer.Single());
         bool failed = false;
         r.OnReadErrEvent += () => failed = true;
-        r.readSoket(c);
+        r.readSocket(c);
         c.Close();
         TestEnv.Until(() => failed, "read error event");
         var p = new SocketPKGReader();

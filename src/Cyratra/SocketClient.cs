@@ -86,7 +86,7 @@ namespace Cyratra
             Statu = _Statu;
         }
 
-        protected void InitSockeTypet()
+        protected void InitSocketType()
         {
             if (_thread == null)
             {
@@ -120,7 +120,7 @@ namespace Cyratra
                 return;
             try
             {
-                InitSockeTypet();    //开启连接服务
+                InitSocketType();    //开启连接服务
                 IPEndPoint ipe = new IPEndPoint(IPAddress.Parse(info.ip), info.Port);
                 Debuger.Log("异步连接到服务器");
                 client.ReceiveTimeout = 100*1000;
@@ -208,9 +208,9 @@ namespace Cyratra
                             }
                         }
 
-                        byte[] buff_len_byte = new byte[4];
-                        System.Array.Copy(buff_head_ready, 6, buff_len_byte, 0, 4);
-                        int buff_ty = System.Net.IPAddress.NetworkToHostOrder(System.BitConverter.ToInt32(buff_len_byte, 0));
+                        byte[] buff_ty_byte = new byte[4];
+                        System.Array.Copy(buff_head_ready, 6, buff_ty_byte, 0, 4);
+                        int buff_ty = System.Net.IPAddress.NetworkToHostOrder(System.BitConverter.ToInt32(buff_ty_byte, 0));
                         byte[] body_toread_len_byte = new byte[4];
                         System.Array.Copy(buff_head_ready, 2, body_toread_len_byte, 0, 4);
                         int body_toread_len = System.Net.IPAddress.NetworkToHostOrder(System.BitConverter.ToInt32(body_toread_len_byte, 0));

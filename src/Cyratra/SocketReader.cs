@@ -43,7 +43,7 @@ namespace Cyratra
             len_head = SocketPackage.len_head;
         }
 
-        public void readSoket(Socket client)
+        public void readSocket(Socket client)
         {
             if (!is_alive)
             {
