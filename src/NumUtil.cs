@@ -172,8 +172,7 @@ public class NumUtil
     {
         if (!string.IsNullOrEmpty(str))
         {
-            byte[] ta = System.Text.UTF8Encoding.UTF8.GetBytes(str);
-            return ta;
+            return System.Text.UTF8Encoding.UTF8.GetBytes(str);
         }
         Debug.Log("空字符串");
         // Returns null, not an empty array, for null or empty input.
@@ -204,8 +203,7 @@ public class NumUtil
     {
         Texture2D temtext = GetQrCodeTexture(imgStr);
 
-        Sprite spr = Sprite.Create(temtext, new Rect(0, 0, temtext.width, temtext.height), new Vector2(0.5f, 0.5f));
-        return spr;
+        return Sprite.Create(temtext, new Rect(0, 0, temtext.width, temtext.height), new Vector2(0.5f, 0.5f));
     }
     public static Sprite GetSpriteByBytes(byte[] bytes)
     {

@@ -384,13 +384,13 @@ public class SDKMgr : MonoBehaviour
 		string deviceModel = "null";
 		if (SystemInfo.deviceModel != null)
 		{
-			deviceModel = SystemInfo.deviceModel.ToString();
+			deviceModel = SystemInfo.deviceModel;
 		}
 
 		string _deviceName = "null";//设备名称 
 		if (SystemInfo.deviceName != null)
 		{
-			_deviceName = SystemInfo.deviceName.ToString();
+			_deviceName = SystemInfo.deviceName;
 		}
 
 		// Format is "model/type/name", with "null" in place of a missing part.
@@ -509,9 +509,8 @@ public class SDKMgr : MonoBehaviour
 	/// <returns></returns>
 	public bool isPhoneCharging()
 	{
-		bool ischarging = false;
 		// Not guarded, so a missing native method throws to the caller.
-		ischarging = _mActivity.Call<bool>("isCharging");
+		bool ischarging = _mActivity.Call<bool>("isCharging");
 		Debuger.RedLog("充电状态是:" + ischarging.ToString());
 		return ischarging;
 	}
@@ -578,10 +577,8 @@ public class SDKMgr : MonoBehaviour
 	/// <param name="path"></param>
 	public void OnOpenPhoto(string path)
 	{
-		string _path;
-		_path = path;
 		UnityEngine.Debug.Log("回调回来了");
-		UnityEngine.Debug.Log(_path);
-		LuaFramework.LuaManager.Instance.DispatchLuaEvent("On_SetPhotoImg", _path);
+		UnityEngine.Debug.Log(path);
+		LuaFramework.LuaManager.Instance.DispatchLuaEvent("On_SetPhotoImg", path);
 	}
 }

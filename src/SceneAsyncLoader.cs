@@ -83,7 +83,7 @@ public class SceneAsyncLoader : MonoBehaviour
         {
             ResMgr.Instance.Load("LoadingSlider", (obj) =>
             {
-                LoadingSlider = GameObject.Instantiate(obj as GameObject) as GameObject;
+                LoadingSlider = GameObject.Instantiate(obj as GameObject);
                 LoadingSlider.transform.SetParent(this.transform);
                 LoadingSlider.transform.localPosition = Vector3.zero;
                 LoadingSlider.transform.localScale = Vector3.one;

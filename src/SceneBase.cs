@@ -179,7 +179,7 @@ public class SceneBase {
         // An instance that still exists is kept, so entering again does not build a second one.
         if(CurSceneObj != null && CurScene == null)
         {
-            GameObject obj = GameObject.Instantiate(CurSceneObj) as GameObject;
+            GameObject obj = GameObject.Instantiate(CurSceneObj);
             // Strips "(Clone)" so the instance name matches the prefab name, which is logged and
             // passed to Lua on finish.
             obj.name = obj.name.Replace("(Clone)", "");

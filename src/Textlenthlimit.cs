@@ -22,7 +22,7 @@ public class Textlenthlimit : MonoBehaviour
         if (TextCom.text.Length > i)
         {
             string str = TextCom.text;
-            this.gameObject.GetComponent<Text>().text = str.Substring(0, i).ToString() + "...";
+            this.gameObject.GetComponent<Text>().text = str.Substring(0, i) + "...";
         }
     }
 }

@@ -52,7 +52,7 @@ public class UpdateMgr : MonoBehaviour
         ResMgr.Instance.ReleaseAllAsset();
         ResMgr.Instance.Load("Update_UI", (obj) =>
         {
-            UpdateObj = GameObject.Instantiate(obj as GameObject) as GameObject;
+            UpdateObj = GameObject.Instantiate(obj as GameObject);
             UpdateObj.transform.SetParent(SceneMgr.Instance.SceneHolder);
             UpdateObj.GetComponent<RectTransform>().localPosition = Vector3.zero;
             UpdateObj.transform.localPosition = Vector3.zero;

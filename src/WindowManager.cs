@@ -57,7 +57,7 @@ public class WindowManager : BaseComponent<WindowManager>
             GameObject goSurface = GameObject.Instantiate<GameObject>(prefab);
             // Passing false keeps the prefab's local layout instead of preserving its world
             // position under the layer parent.
-            goSurface.transform.SetParent((Transform)LayerManager.uiLayerDics[layer], false);
+            goSurface.transform.SetParent(LayerManager.uiLayerDics[layer], false);
 
             RectTransform rect = goSurface.transform as RectTransform;
             if (rect != null)

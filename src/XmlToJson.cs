@@ -118,7 +118,7 @@ public class XmlToJson : MonoBehaviour
                         {
                            List<object> listObj= (List<object> )tempDict0[firstChildNode.Name];
                            
-                           listObj.Add(firstChildNode.InnerText.ToString());
+                           listObj.Add(firstChildNode.InnerText);
                            
                            
                         }
@@ -127,7 +127,7 @@ public class XmlToJson : MonoBehaviour
                             object obj =tempDict0[firstChildNode.Name];
                             List<object> listObj = new List<object>();
                             listObj.Add(obj);
-                            listObj.Add(firstChildNode.InnerText.ToString());
+                            listObj.Add(firstChildNode.InnerText);
                             tempDict0[firstChildNode.Name] = listObj; 
                         }
                         

@@ -40,7 +40,7 @@ public class initialize : MonoBehaviour
         UpdateMgr.AddComponent<UpdateMgr>();
 
         //初始化SceneMgr
-        transform.Find("SceneRoot").gameObject.gameObject.AddComponent<SceneMgr>();
+        transform.Find("SceneRoot").gameObject.AddComponent<SceneMgr>();
 
         //----------------------绑定脚本 Start------------------------
         //添加ResMgr 

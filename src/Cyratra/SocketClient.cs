@@ -252,8 +252,7 @@ namespace Cyratra
                         {
                             SocketPackage package = new SocketPackage();
                             package.readBuffer(buffer);
-                            uint target_id = package.cmdID;
-                            Debuger.Log("收到消息:" + target_id);
+                            Debuger.Log("收到消息:" + package.cmdID);
                             Statu.ListBuffer.Enqueue(buffer);
                         }
                     }
