@@ -213,7 +213,7 @@ public class AppMgr : MonoBehaviour
         //通知lua应用程序进入前后台
         if (LuaManager.Instance != null)
         {
-            LuaManager.Instance.DispatchLuaEvent("ONAPPLICATIONPAUSE", pauseStatus, (int)Time.realtimeSinceStartup);
+            LuaManager.Instance.DispatchLuaEvent(Cmd.ONAPPLICATIONPAUSE, pauseStatus, (int)Time.realtimeSinceStartup);
         }
     }
     private void Update()
@@ -232,7 +232,7 @@ public class AppMgr : MonoBehaviour
     /// </summary>
     public void ReloadGame()
     {
-        EventDispatcher.Dispatch("START_UPDATE_INIT");
+        EventDispatcher.Dispatch(Cmd.START_UPDATE_INIT);
     }
     /// <summary>
     /// 清除游戏资源目录

@@ -26,7 +26,7 @@ public class ConfigModel : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        EventDispatcher.AddEventListener("START_VERSION_INIT", InitVersion);
+        EventDispatcher.AddEventListener(Cmd.START_VERSION_INIT, InitVersion);
     }
 
     void InitVersion()
@@ -44,7 +44,7 @@ public class ConfigModel : MonoBehaviour
         if (string.IsNullOrEmpty(www.error))
         {
             StreamVersion = JsonUtility.FromJson<VersionInfo>(www.downloadHandler.text);
-            EventDispatcher.Dispatch("INIT_VERSION_FINISH");
+            EventDispatcher.Dispatch(Cmd.INIT_VERSION_FINISH);
         }
         else
         {

@@ -36,6 +36,6 @@ public class DownloadMgr : MonoBehaviour
     /// </summary>
     public void StartDownLoad()
     {
-        EventDispatcher.Dispatch("START_UPDATE_INIT");
+        EventDispatcher.Dispatch(Cmd.START_UPDATE_INIT);
     }
 }

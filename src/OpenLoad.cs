@@ -16,7 +16,7 @@ public class OpenLoad : MonoBehaviour
     {
         // Kept across the scene switch so LoadEnd can run Opentween after Entrance activates.
         DontDestroyOnLoad(this);
-        op = SceneManager.LoadSceneAsync("Entrance");
+        op = SceneManager.LoadSceneAsync(SceneDef.scene_entrance);
         // Holds Entrance back. Unity stops progress at 0.9 until activation is allowed, which is
         // why LoadScene waits for 0.9.
         op.allowSceneActivation = false;

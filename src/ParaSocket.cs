@@ -48,11 +48,11 @@ public class ParaSocket : MonoBehaviour
 
     public void ConnetEvent()
     {
-        LuaManager.Instance.DispatchLuaEvent("ONCONNECTEVENT");
+        LuaManager.Instance.DispatchLuaEvent(Cmd.ONCONNECTEVENT);
     }
     public void DisConnetEvent(string name,bool _initiative)
     {
-        LuaManager.Instance.DispatchLuaEvent("ONDISCONNETEVENT", name, _initiative);
+        LuaManager.Instance.DispatchLuaEvent(Cmd.ONDISCONNETEVENT, name, _initiative);
     }
     protected void AddParaSocketEvent()
     {

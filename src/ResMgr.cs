@@ -51,8 +51,8 @@ public class ResMgr : MonoBehaviour {
     int CurTaskNum;
     
     void Awake() {
-        EventDispatcher.AddEventListener("START_RES_INIT", InitResMgr);
-        EventDispatcher.AddEventListener<int>("START_LOAD_ASSET", LoadAsset);
+        EventDispatcher.AddEventListener(Cmd.START_RES_INIT, InitResMgr);
+        EventDispatcher.AddEventListener<int>(Cmd.START_LOAD_ASSET, LoadAsset);
         Instance = this;
         // Parallel async bundle loads are capped at the processor count clamped to 1..8; e.g. 4
         // cores allow 4, 12 cores allow 8.
@@ -100,7 +100,7 @@ public class ResMgr : MonoBehaviour {
             UpdateMgr.Instance.SetLoadingProgress(CurTaskNum, NumShowStype.PRECENT);
             Debuger.GreenLog("完成任务数：" + CurTaskNum);
             CurTaskNum = 0;
-            EventDispatcher.Dispatch("LOAD_ASSET_FINISH");
+            EventDispatcher.Dispatch(Cmd.LOAD_ASSET_FINISH);
         }
         else
         {
@@ -346,7 +346,7 @@ public class ResMgr : MonoBehaviour {
         }
         
         Debuger.GreenLog("加载[RES]资源配置列表成功");
-        EventDispatcher.Dispatch("INIT_IALIZE_FINISH");
+        EventDispatcher.Dispatch(Cmd.INIT_IALIZE_FINISH);
     }
     
     /// <summary>

@@ -65,12 +65,12 @@ public class SDKMgr : MonoBehaviour
 	/// </summary>
 	public void onWXLogin(string msg)
 	{
-		LuaFramework.LuaManager.Instance.DispatchLuaEvent("ON_WX_LOGIN_BACK", msg);
+		LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.ON_WX_LOGIN_BACK, msg);
 	}
 
 	public void onWXShare(string msg)
 	{
-		LuaFramework.LuaManager.Instance.DispatchLuaEvent("ON_SDK_SHARE_BCAK", msg);
+		LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.ON_SDK_SHARE_BCAK, msg);
 	}
 
 	public void WeChatpayback(string msg)
@@ -294,7 +294,7 @@ public class SDKMgr : MonoBehaviour
 	public void OnSdkLoginCallBack(string jsonStr)
 	{
 		// Lua receives the raw payload before any validation, including empty or error payloads.
-		LuaFramework.LuaManager.Instance.DispatchLuaEvent("ON_WX_LOGIN_BACK", jsonStr);
+		LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.ON_WX_LOGIN_BACK, jsonStr);
 
 		try
 		{
@@ -407,7 +407,7 @@ public class SDKMgr : MonoBehaviour
 		try
 		{
 			string imei = SystemInfo.deviceUniqueIdentifier;//默认是deviceUniqueIdentifier
-			AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+			AndroidJavaClass up = new AndroidJavaClass(UNITY_CLASS);
 			AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
 			string Context_TELEPHONY_SERVICE = new AndroidJavaClass("android.content.Context").GetStatic<string>("TELEPHONY_SERVICE");
 			// Overwrites the deviceUniqueIdentifier default, so that default is never returned. An
@@ -546,7 +546,7 @@ public class SDKMgr : MonoBehaviour
 	public bool isStorePermission()
 	{
 		AndroidJavaObject currentActivity =
-			new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
+			new AndroidJavaClass(UNITY_CLASS).GetStatic<AndroidJavaObject>("currentActivity");
 		int i = new AndroidJavaClass("android.content.pm.PackageManager").GetStatic<int>("PERMISSION_GRANTED");
 		// Checks the WRITE_EXTERNAL_STORAGE permission for this app's own package.
 		int j = currentActivity.Call<AndroidJavaObject>("getPackageManager").Call<int>("checkPermission",
@@ -579,6 +579,6 @@ public class SDKMgr : MonoBehaviour
 	{
 		UnityEngine.Debug.Log("回调回来了");
 		UnityEngine.Debug.Log(path);
-		LuaFramework.LuaManager.Instance.DispatchLuaEvent("On_SetPhotoImg", path);
+		LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.On_SetPhotoImg, path);
 	}
 }

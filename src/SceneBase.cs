@@ -200,7 +200,7 @@ public class SceneBase {
             SceneMgr.Instance.Loader.LoadEnd();
         }
 
-        EventDispatcher.Dispatch("LOAD_SCENE_FINISH");
+        EventDispatcher.Dispatch(Cmd.LOAD_SCENE_FINISH);
 
     }
 
@@ -216,7 +216,7 @@ public class SceneBase {
             GameObject.Destroy(this.CurScene);
         }
 
-        LuaFramework.LuaManager.Instance.DispatchLuaEvent("LOAD_SCENE_DESTROY", SceneName);
+        LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.LOAD_SCENE_DESTROY, SceneName);
 
 
     }

@@ -45,7 +45,7 @@ public class SceneMgr : MonoBehaviour
 
         // Scene teardown and the Lua handoff are driven by this event, which SceneBase.OnFinished
         // dispatches.
-        EventDispatcher.AddEventListener("LOAD_SCENE_FINISH", LoadSceneFinish);
+        EventDispatcher.AddEventListener(Cmd.LOAD_SCENE_FINISH, LoadSceneFinish);
     }
 
     // Use this for initialization
@@ -172,7 +172,7 @@ public class SceneMgr : MonoBehaviour
         }
         else
         {
-            LuaFramework.LuaManager.Instance.DispatchLuaEvent("LOAD_SCENE_FINISH_CALLLUA", currentScene.CurScene);
+            LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.LOAD_SCENE_FINISH_CALLLUA, currentScene.CurScene);
 
             Debuger.GreenLog("加载完成,当前场景是：" + currentScene.CurScene.name);
             // Lost connectivity after a successful load stops the sockets but does not fail the
@@ -198,7 +198,7 @@ public class SceneMgr : MonoBehaviour
         //加载资源失败，马上断了网络连接
         ParaSocket.instance.StopAllSocket(true);
         WindowManager.Instance.ShowWaringDialog("加载游戏资源错误，请重新登录", () => {
-            EventDispatcher.Dispatch("START_UPDATE_INIT");
+            EventDispatcher.Dispatch(Cmd.START_UPDATE_INIT);
         });
         Debug.LogError("该资源不存在: " + errorAssetname);
     }
@@ -284,7 +284,7 @@ public class SceneMgr : MonoBehaviour
                 return;
             }
             if (LuaManager.Instance != null)
-                LuaFramework.LuaManager.Instance.DispatchLuaEvent("KEYDOWN_ESCSSCENE");
+                LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.KEYDOWN_ESCSSCENE);
         }
 
     }

@@ -22,11 +22,11 @@ public class UpdateMgr : MonoBehaviour
     {
         Instance = this;
 
-        EventDispatcher.AddEventListener("START_UPDATE_INIT", StartUpdate);
-        EventDispatcher.AddEventListener("UPDATE_INIT_FINISH", UpdateFinish);
+        EventDispatcher.AddEventListener(Cmd.START_UPDATE_INIT, StartUpdate);
+        EventDispatcher.AddEventListener(Cmd.UPDATE_INIT_FINISH, UpdateFinish);
 
-        EventDispatcher.AddEventListener<object>("LUA_COMPLETE", OnLuaComplete);
-        EventDispatcher.AddEventListener("LOAD_ASSET_FINISH", OnLoadAssetFinish);
+        EventDispatcher.AddEventListener<object>(Cmd.LUA_COMPLETE, OnLuaComplete);
+        EventDispatcher.AddEventListener(Cmd.LOAD_ASSET_FINISH, OnLoadAssetFinish);
 
     }
 
@@ -98,12 +98,12 @@ public class UpdateMgr : MonoBehaviour
     {
         SetLoadingTitle("游戏更新完成");
         Debuger.GreenLog("游戏更新完成");
-        EventDispatcher.Dispatch("START_LUA_INIT");
+        EventDispatcher.Dispatch(Cmd.START_LUA_INIT);
 
     }
 
 	public void UpdateVersion() {
-		EventDispatcher.Dispatch("START_UPDATE_INIT");
+		EventDispatcher.Dispatch(Cmd.START_UPDATE_INIT);
 	}
 
     private void OnLuaComplete(object data)
@@ -116,7 +116,7 @@ public class UpdateMgr : MonoBehaviour
             Debuger.GreenLog("[LUA脚本]加载完毕");
             // ResMgr's preload adds three steps (AbPathInfo, CensorWords, SceneConfig) after these.
             SetProgressMax(counts + 3);
-            EventDispatcher.Dispatch("START_LOAD_ASSET", counts);
+            EventDispatcher.Dispatch(Cmd.START_LOAD_ASSET, counts);
         }
     }
 
@@ -126,7 +126,7 @@ public class UpdateMgr : MonoBehaviour
         Debuger.GreenLog("资源加载完毕");
         Debuger.GreenLog("更新流程结束");
 
-        LuaFramework.LuaManager.Instance.DispatchLuaEvent("START_LOGIN");
+        LuaFramework.LuaManager.Instance.DispatchLuaEvent(Cmd.START_LOGIN);
     }
 
     /// <summary>
@@ -184,9 +184,9 @@ public class UpdateMgr : MonoBehaviour
 
     public void OnDestroy()
     {
-        EventDispatcher.RemoveEventListener("START_UPDATE_INIT", StartUpdate);
-        EventDispatcher.RemoveEventListener("UPDATE_INIT_FINISH", UpdateFinish);
-        EventDispatcher.RemoveEventListener<object>("LUA_COMPLETE", OnLuaComplete);
-        EventDispatcher.RemoveEventListener("LOAD_ASSET_FINISH", OnLoadAssetFinish);
+        EventDispatcher.RemoveEventListener(Cmd.START_UPDATE_INIT, StartUpdate);
+        EventDispatcher.RemoveEventListener(Cmd.UPDATE_INIT_FINISH, UpdateFinish);
+        EventDispatcher.RemoveEventListener<object>(Cmd.LUA_COMPLETE, OnLuaComplete);
+        EventDispatcher.RemoveEventListener(Cmd.LOAD_ASSET_FINISH, OnLoadAssetFinish);
     }
 }

@@ -165,7 +165,7 @@ public class VersionManager : MonoBehaviour
     {
         if (new Version(apkInfo.version) <= new Version(ConfigModel.Instance.StreamVersion.CurrentVersion))
         {
-            EventDispatcher.Dispatch("UPDATE_INIT_FINISH");
+            EventDispatcher.Dispatch(Cmd.UPDATE_INIT_FINISH);
             return;
         }
         string apkPath = GameSetting.DataPath + Path.GetFileName(apkInfo.apkUrl);
@@ -194,7 +194,7 @@ public class VersionManager : MonoBehaviour
         Debuger.LogError("更新失败：" + error);
         WindowManager.Instance.ShowWaringDialog("连接服务器失败，请检查网络后重试", () =>
         {
-            EventDispatcher.Dispatch("START_UPDATE_INIT");
+            EventDispatcher.Dispatch(Cmd.START_UPDATE_INIT);
         });
     }
 }

@@ -13,8 +13,8 @@ public class initialize : MonoBehaviour
         DontDestroyOnLoad(this);
         // Listeners are registered in Awake so they already exist when Start and later steps
         // dispatch these events.
-        EventDispatcher.AddEventListener("INIT_IALIZE_FINISH", InitializeFinish);
-        EventDispatcher.AddEventListener("INIT_VERSION_FINISH", InitVersionFinish);
+        EventDispatcher.AddEventListener(Cmd.INIT_IALIZE_FINISH, InitializeFinish);
+        EventDispatcher.AddEventListener(Cmd.INIT_VERSION_FINISH, InitVersionFinish);
         
         //初始化OpenninStall智能安装
         GameObject OpenInstall = new GameObject("OpenInstall");
@@ -66,8 +66,8 @@ public class initialize : MonoBehaviour
         SDKMgr.Instance.InitSdkMgr();
         // Version init comes first; its finish handler loads the Main scene and then dispatches
         // START_RES_INIT.
-        EventDispatcher.Dispatch("START_VERSION_INIT");
-        EventDispatcher.Dispatch("START_SDK_INIT");
+        EventDispatcher.Dispatch(Cmd.START_VERSION_INIT);
+        EventDispatcher.Dispatch(Cmd.START_SDK_INIT);
 
     }
 
@@ -92,8 +92,8 @@ public class initialize : MonoBehaviour
         Debuger.GreenLog("当前的操作系统：" +  SystemInfo.operatingSystem);
         //初始化Bugly
         SDKMgr.Instance.InitBugly();
-        SceneMgr.Instance.LoadScene("Main");
-        EventDispatcher.Dispatch("START_RES_INIT");
+        SceneMgr.Instance.LoadScene(SceneDef.scene_main);
+        EventDispatcher.Dispatch(Cmd.START_RES_INIT);
     }
 
     /// <summary>
@@ -106,9 +106,9 @@ public class initialize : MonoBehaviour
         // dispatched directly.
         if (AppMgr.Instance.CloseUpdate)
         {
-            EventDispatcher.Dispatch("UPDATE_INIT_FINISH");
+            EventDispatcher.Dispatch(Cmd.UPDATE_INIT_FINISH);
             return;
         }
-        EventDispatcher.Dispatch("START_UPDATE_INIT");
+        EventDispatcher.Dispatch(Cmd.START_UPDATE_INIT);
     }
 }

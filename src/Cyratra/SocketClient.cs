@@ -209,10 +209,10 @@ namespace Cyratra
                         }
 
                         byte[] buff_ty_byte = new byte[4];
-                        System.Array.Copy(buff_head_ready, 6, buff_ty_byte, 0, 4);
+                        System.Array.Copy(buff_head_ready, SocketPackage.idx_cmd, buff_ty_byte, 0, 4);
                         int buff_ty = System.Net.IPAddress.NetworkToHostOrder(System.BitConverter.ToInt32(buff_ty_byte, 0));
                         byte[] body_toread_len_byte = new byte[4];
-                        System.Array.Copy(buff_head_ready, 2, body_toread_len_byte, 0, 4);
+                        System.Array.Copy(buff_head_ready, SocketPackage.idx_len, body_toread_len_byte, 0, 4);
                         int body_toread_len = System.Net.IPAddress.NetworkToHostOrder(System.BitConverter.ToInt32(body_toread_len_byte, 0));
 
                         if (body_toread_len < 0 || body_toread_len > int.MaxValue - buff_len)

@@ -19,7 +19,7 @@ namespace Cyratra
 
         private Socket target;
 
-        protected int len_read = 10; //当次读取长度
+        protected int len_read = SocketPackage.len_head; //当次读取长度
 
         protected byte[] buffer_read;
 
@@ -127,7 +127,7 @@ namespace Cyratra
 
         protected void readHead()
         {
-            len_body = (int)UtilArray.readUInt32(buffer_read, 2);
+            len_body = (int)UtilArray.readUInt32(buffer_read, SocketPackage.idx_len);
             len_pkg = len_head + len_body;
             len_read = len_body;
             Debuger.LogError("包体大小："+len_body);
@@ -166,7 +166,7 @@ namespace Cyratra
 
         private void initData()
         {
-            len_head = 10;
+            len_head = SocketPackage.len_head;
             len_body = 0;
             len_pkg = 0;
             len_read = len_head;

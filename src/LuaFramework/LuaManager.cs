@@ -17,7 +17,7 @@ namespace LuaFramework
         void Awake()
         {
             Instance = this;
-            EventDispatcher.AddEventListener("START_LUA_INIT", InitLua);
+            EventDispatcher.AddEventListener(Cmd.START_LUA_INIT, InitLua);
         }
 
         void InitLua()
@@ -50,7 +50,7 @@ namespace LuaFramework
             try
             {
                 object[] ret = luaEnv.DoFile("Main.lua");
-                EventDispatcher.Dispatch<object>("LUA_COMPLETE", ret.Length > 0 ? ret[0] : null);
+                EventDispatcher.Dispatch<object>(Cmd.LUA_COMPLETE, ret.Length > 0 ? ret[0] : null);
             }
             catch (LuaException e)
             {
