@@ -66,7 +66,7 @@ public class BootTests
 
     static void Click(Button b) => b.OnPointerClick(new PointerEventData(null));
 
-    // Job 1: managers wired, version/channel/OS logged, Main loaded, ResPathInfo parsed, Update_UI asks for apk info; login kept per version.
+    // Managers wired, version/channel/OS logged, Main loaded, ResPathInfo parsed, Update_UI asks for apk info; login kept per version.
     [Fact]
     public void BootReachesUpdateScreenAndKeepsLoginPerVersion()
     {
@@ -102,7 +102,7 @@ public class BootTests
         Assert.All(new[] { "username", "password", "ticket" }, k => Assert.Equal("", PlayerPrefs.GetString(k)));
     }
 
-    // Job 2: inspector settings reach the app: apk mode, resolution, orientation (re-applied), apk info url, Reporter shown.
+    // Inspector settings reach the app: apk mode, resolution, orientation (re-applied), apk info url, Reporter shown.
     [Fact]
     public void AppSettingsApply()
     {
@@ -125,7 +125,7 @@ public class BootTests
         Assert.Contains("Log: seen", rep.GetComponent<Reporter>().Logs);
     }
 
-    // Job 2: every server choice gives its own address and a log line; an unknown one keeps the address.
+    // Every server choice gives its own address and a log line; an unknown one keeps the address.
     [Fact]
     public void EachServerChoiceGivesApkInfoUrl()
     {
@@ -146,7 +146,7 @@ public class BootTests
         Assert.Contains("有误", log[0]);
     }
 
-    // Job 2: ReturnNet, ClearDataPath, hidden Reporter, the three update restarts, QuitGame ends the start.
+    // ReturnNet, ClearDataPath, hidden Reporter, the three update restarts, QuitGame ends the start.
     [Fact]
     public void AppActionsWork()
     {
@@ -180,7 +180,7 @@ public class BootTests
         Assert.True(Engine.QuitRequested && Time.frameCount == 3);
     }
 
-    // Job 3: the shipped tester panel, opened from Lua, shows the current settings and applies channel, server and apk mode only on its button.
+    // The shipped tester panel, opened from Lua, shows the current settings and applies channel, server and apk mode only on its button.
     [Fact]
     public void TesterPanelAppliesOnButton()
     {
@@ -205,7 +205,7 @@ public class BootTests
         ChannelInfo.channelCode = 0;
     }
 
-    // Job 4: each download choice sets and logs its download address.
+    // Each download choice sets and logs its download address.
     [Fact]
     public void DownloadChoiceLogsUrl()
     {
@@ -223,7 +223,7 @@ public class BootTests
         }
     }
 
-    // Job 5: the start's logo loads Entrance held until 0.9, then plays its clip, whose end event DisSelf lets the update ask for apk info.
+    // The start's logo loads Entrance held until 0.9, then plays its clip, whose end event DisSelf lets the update ask for apk info.
     [Fact]
     public void OpeningLogoHoldsUpdateUntilGone()
     {

@@ -67,7 +67,7 @@ public class LuaTests : IDisposable
         TestEnv.Until(() => Got("START_LOGIN"), "START_LOGIN", 3000);
     }
 
-    // Job 1: the start's boot: update, Lua, preload (bar at 100%), then Lua handles START_LOGIN.
+    // The start's boot: update, Lua, preload (bar at 100%), then Lua handles START_LOGIN.
     [Fact]
     public void BootReachesStartLogin()
     {
@@ -89,7 +89,7 @@ public class LuaTests : IDisposable
         Assert.True(words > 0);
     }
 
-    // Job 2: Wraps called from Lua, and their error paths (arg count, read-only, Unity ==).
+    // Wraps called from Lua, and their error paths (arg count, read-only, Unity ==).
     [Fact]
     public void BindingsFromLua()
     {
@@ -136,7 +136,7 @@ return table.unpack(r, 1, 13)");
         Assert.True(WindowManager.Instance.CurWindowIsOpen("DialogUI"));
     }
 
-    // Job 3: LuaLoader: disk, bundles (external first, Resources "lua" else), patches, duplicates, AddBundle, bad bundle.
+    // LuaLoader: disk, bundles (external first, Resources "lua" else), patches, duplicates, AddBundle, bad bundle.
     [Fact]
     public void LoaderSources()
     {
@@ -192,7 +192,7 @@ return table.unpack(r, 1, 13)");
         Assert.False(called);
     }
 
-    // Job 4: C# events reach Lua OnEvent (pause, Esc unless loading, scene finished) and packets reach onSocket.
+    // C# events reach Lua OnEvent (pause, Esc unless loading, scene finished) and packets reach onSocket.
     [Fact]
     public void EventsReachLua()
     {

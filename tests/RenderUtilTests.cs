@@ -55,7 +55,7 @@ public class RenderUtilTests : IDisposable
         return d.DocumentElement;
     }
 
-    // Job 3: mesh merge into an atlas, movers, sorting orders, texture cycling, gizmo and the animation sound.
+    // Mesh merge into an atlas, movers, sorting orders, texture cycling, gizmo and the animation sound.
     [Fact]
     public void RenderEffectsRunThroughTheirLifecycle()
     {
@@ -167,7 +167,7 @@ public class RenderUtilTests : IDisposable
         Assert.True(src.isPlaying);
     }
 
-    // Job 4: NumUtil formats, time, text and QR code; XmlToJson; Logger via Debuger; RealTime, SysGlobal, VFStruct, SetPropertyUtilityExt.
+    // NumUtil formats, time, text and QR code; XmlToJson; Logger via Debuger; RealTime, SysGlobal, VFStruct, SetPropertyUtilityExt.
     [Fact]
     public void UtilitiesWork()
     {
@@ -253,7 +253,7 @@ public class RenderUtilTests : IDisposable
         Assert.Equal((false, (object)"a"), set("SetClass", typeof(string), "a", "a"));
     }
 
-    // Job 5: a named clip plays through ResMgr; ReleaseAsset stops and drops it.
+    // A named clip plays through ResMgr; ReleaseAsset stops and drops it.
     [Fact]
     public void SoundPlaysAndReleases()
     {

@@ -75,7 +75,7 @@ public class SceneWindowTests : IDisposable
         File.WriteAllBytes(path, data);
     }
 
-    // Job 1: ResMgr loads Resources and bundle entries (data folder first), queues async bundles, caches and releases.
+    // ResMgr loads Resources and bundle entries (data folder first), queues async bundles, caches and releases.
     [Fact]
     public void ResMgrLoadsCachesAndReleases()
     {
@@ -134,7 +134,7 @@ public class SceneWindowTests : IDisposable
         Assert.True(rm.GetSceneGroupCfg("Main") == null && rm.SentiWords == null);
     }
 
-    // Job 2: from the start Lua's GotoScene("Main") builds Main (its bar and a group from bundles); a bundle scene then loads with the bar and replaces it.
+    // From the start Lua's GotoScene("Main") builds Main (its bar and a group from bundles); a bundle scene then loads with the bar and replaces it.
     [Fact]
     public void GotoSceneLoadsGroupsAndReplacesScene()
     {
@@ -178,7 +178,7 @@ public class SceneWindowTests : IDisposable
         Assert.True(Logged("Lua event:\tKEYDOWN_ESCSSCENE"));
     }
 
-    // Job 2 rules: empty name, missing prefab, missing group (sockets stop, confirm restarts the update); ClearAllScene; ClearObj.
+    // Empty name, missing prefab, missing group (sockets stop, confirm restarts the update); ClearAllScene; ClearObj.
     [Fact]
     public void SceneFailuresAndClearing()
     {
@@ -227,7 +227,7 @@ public class SceneWindowTests : IDisposable
         Assert.True(Logged("[预加载资源组配置错误]") && Logged("错误，该场景没有配置文件：Main"));
     }
 
-    // Job 3: ShowWindow builds the window on its layer (OnCreate, end callback, Show after the fade); close, destroy, close all.
+    // ShowWindow builds the window on its layer (OnCreate, end callback, Show after the fade); close, destroy, close all.
     [Fact]
     public void WindowsShowCloseAndDestroy()
     {
@@ -280,7 +280,7 @@ public class SceneWindowTests : IDisposable
         Assert.True(sm.TopWindowsHolder.childCount == 0 && ResManager.Pool.ContainsKey("UI/TestWin"));
     }
 
-    // Job 4: dialogs show text, labels and buttons; confirm closes then calls back; tips close after their time.
+    // Dialogs show text, labels and buttons; confirm closes then calls back; tips close after their time.
     [Fact]
     public void DialogsAndTips()
     {

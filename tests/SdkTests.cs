@@ -57,7 +57,7 @@ public class SdkTests
         return logs;
     }
 
-    // Job 1: boot names the SDK object to the activity; callbacks by name reach Lua and tips; calls reach the activity.
+    // Boot names the SDK object to the activity; callbacks by name reach Lua and tips; calls reach the activity.
     [Fact]
     public void SdkBridgeCallbacksAndNativeCalls()
     {
@@ -155,7 +155,7 @@ public class SdkTests
         Assert.True(Reached("JumpToWeChatOfficialAccount"));
     }
 
-    // Job 2: rptmode selects which platform's reports reach the activity.
+    // The rptmode field selects which platform's reports reach the activity.
     [Fact]
     public void AdReportsReachOnlyTheSelectedPlatform()
     {
@@ -178,7 +178,7 @@ public class SdkTests
         Assert.Equal("currentActivity.PutPURCHASE(6,wx);currentActivity.PutREGISTER()", all());
     }
 
-    // Job 3: bind data sets channel and referrer; empty data and non-numeric codes change nothing.
+    // Bind data sets channel and referrer; empty data and non-numeric codes change nothing.
     [Fact]
     public void InstallAttributionFromBindData()
     {
@@ -203,7 +203,7 @@ public class SdkTests
         Assert.Equal((7, "u2"), (ChannelInfo.channelCode, ChannelInfo.ReferrerID));
     }
 
-    // Job 4: calls reach the created view in order; an existing WebViewGo child is used as it is.
+    // Calls reach the created view in order; an existing WebViewGo child is used as it is.
     [Fact]
     public void WebViewShowsLoadsAndForwardsInOrder()
     {
@@ -225,7 +225,7 @@ public class SdkTests
         Assert.Equal(new[] { "Show", "LoadUrl http://127.0.0.1/page", "Close 1" }, kept.Calls);
     }
 
-    // Job 5: battery every 10 s and network every 2 s set the bound UI.
+    // Battery every 10 s and network every 2 s set the bound UI.
     [Fact]
     public void BatteryAndNetRefreshOverFrames()
     {

@@ -33,7 +33,7 @@ public class UiEffectTests
         foreach (var h in c.GetComponents<T>()) call(h, new PointerEventData(EventSystem.current) { position = new Vector2(x, y) });
     }
 
-    // Job 1: mesh effects run in the Graphic rebuild; UIPolygon draws nothing and is hit inside its collider only.
+    // Mesh effects run in the Graphic rebuild; UIPolygon draws nothing and is hit inside its collider only.
     [Fact]
     public void MeshEffectsMoveAndColourGlyphs()
     {
@@ -102,7 +102,7 @@ public class UiEffectTests
         Assert.Equal(new[] { 12, 29, 18 }, new[] { line.StartVertexIndex, line.EndVertexIndex, line.VertexCount });
     }
 
-    // Job 1: text components driven by Update, InvokeRepeating and tweens.
+    // Text components driven by Update, InvokeRepeating and tweens.
     [Fact]
     public void TextComponentsFollowTheirSource()
     {
@@ -182,7 +182,7 @@ public class UiEffectTests
         Assert.Equal(0, Y(spare[1]));
     }
 
-    // Job 1: SenticasWords masks or rejects at the end of editing, and does nothing before the words are loaded.
+    // SenticasWords masks or rejects at the end of editing, and does nothing before the words are loaded.
     [Fact]
     public void SensitiveWordsAreMaskedOrRejected()
     {
@@ -210,7 +210,7 @@ public class UiEffectTests
         TestEnv.Until(Dialog, "rejection dialog");
     }
 
-    // Job 2: ZButton shrinks and clicks on press, grows back on release, and locks input for protectTime after a click.
+    // ZButton shrinks and clicks on press, grows back on release, and locks input for protectTime after a click.
     [Fact]
     public void ZButtonScalesSoundsAndProtects()
     {
@@ -246,7 +246,7 @@ public class UiEffectTests
         Assert.Equal(2, clicks);
     }
 
-    // Job 2: drags reach the outer list, penetration holes, UI hit checks and Lua pointer callbacks.
+    // Drags reach the outer list, penetration holes, UI hit checks and Lua pointer callbacks.
     [Fact]
     public void PointerHelpersRouteEvents()
     {

@@ -43,7 +43,7 @@ public class UpdateTests
 
     static DialogUICtrl Dialog() => GameObject.Find("DialogUI")?.GetComponent<DialogUICtrl>();
 
-    // Job 1: only the file with a higher resId is fetched, the bar fills, then Lua starts.
+    // Only the file with a higher resId is fetched, the bar fills, then Lua starts.
     [Fact]
     public void ResourceUpdateFetchesOnlyNewerFiles()
     {
@@ -60,7 +60,7 @@ public class UpdateTests
         Assert.Contains("resId=\"2\"", File.ReadAllText(Path.Combine(data, "VersionList.xml")));
     }
 
-    // Job 2: a newer big version fetches the apk and hands its path to the Android side.
+    // A newer big version fetches the apk and hands its path to the Android side.
     [Fact]
     public void BigVersionDownloadsAndInstallsApk()
     {
@@ -76,7 +76,7 @@ public class UpdateTests
         Assert.Equal(0, finish());
     }
 
-    // Job 3: nothing newer on the server: nothing is fetched and the flow goes on.
+    // Nothing newer on the server: nothing is fetched and the flow goes on.
     [Fact]
     public void NoUpdateGoesStraightOn()
     {
@@ -89,7 +89,7 @@ public class UpdateTests
         Assert.False(File.Exists(Path.Combine(data, "game.apk")));
     }
 
-    // Job 4: server down shows the dialog whose confirm restarts the update; refused storage permission skips downloads with a tip.
+    // Server down shows the dialog whose confirm restarts the update; refused storage permission skips downloads with a tip.
     [Fact]
     public void ErrorPathsShowDialogs()
     {
