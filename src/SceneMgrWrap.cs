@@ -94,8 +94,8 @@ public class SceneMgrWrap
 		{
 			// The overload is picked by argument count, the instance included: 2 means no
 			// parameter and 3 means a parameter was passed.
-			int num = LuaDLL.lua_gettop(L);
-			if (num == 2)
+			int count = LuaDLL.lua_gettop(L);
+			if (count == 2)
 			{
 				SceneMgr sceneMgr = (SceneMgr)ToLua.CheckObject<SceneMgr>(L, 1);
 				string sceneName = ToLua.CheckString(L, 2);
@@ -103,14 +103,14 @@ public class SceneMgrWrap
 				sceneMgr.GotoScene(sceneName, null);
 				result = 0;
 			}
-			else if (num == 3)
+			else if (count == 3)
 			{
-				SceneMgr sceneMgr2 = (SceneMgr)ToLua.CheckObject<SceneMgr>(L, 1);
-				string sceneName2 = ToLua.CheckString(L, 2);
+				SceneMgr sceneMgr = (SceneMgr)ToLua.CheckObject<SceneMgr>(L, 1);
+				string sceneName = ToLua.CheckString(L, 2);
 				// ToVarObject accepts any Lua value here (table, number, userdata), while the name
 				// must be a string.
 				object param = ToLua.ToVarObject(L, 3);
-				sceneMgr2.GotoScene(sceneName2, param);
+				sceneMgr.GotoScene(sceneName, param);
 				result = 0;
 			}
 			else

@@ -29,14 +29,14 @@ public class SenticasWords : MonoBehaviour
             return;
         }
         // Emoji are filtered first, so banned words are matched against the cleaned text.
-        string input2 = FilterInputEmoji(t);
+        string input = FilterInputEmoji(t);
 
-        transform.GetComponent<TMP_InputField>().text = input2;
-        strInput = input2;
+        transform.GetComponent<TMP_InputField>().text = input;
+        strInput = input;
         foreach (var item in ResMgr.Instance.SentiWords)
         {
             // Empty entries are skipped because every string contains "".
-            if (input2.Contains(item) && !item.Equals(""))
+            if (input.Contains(item) && !item.Equals(""))
             {
                 Debuger.Log("包含敏感词汇:" + item + ",需要进行替换");
                 string str = transform.GetComponent<TMP_InputField>().text;
@@ -65,12 +65,12 @@ public class SenticasWords : MonoBehaviour
         {
             return;
         }
-        string input2 = FilterInputEmoji(t);
+        string input = FilterInputEmoji(t);
 
-        transform.GetComponent<TMP_InputField>().text = input2;
+        transform.GetComponent<TMP_InputField>().text = input;
         foreach (var item in ResMgr.Instance.SentiWords)
         {
-            if (input2.Contains(item) && !item.Equals(""))
+            if (input.Contains(item) && !item.Equals(""))
             {
                 WindowManager.Instance.ShowDialog("该昵称不符合规范，请重新输入");
                 // The first matching word clears the field and shows the dialog once.
