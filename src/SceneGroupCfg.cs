@@ -44,15 +44,13 @@ public class GroupInfoData {
     public string path;
     /// <summary>
     /// 是否常驻内存
+    /// Unlike SceneGroupCfg, entries here default to staying in memory.
     /// </summary>
     public bool isKeepInMemory = true;
     /// <summary>
     /// 是否是Resources目录下的资源
     /// </summary>
     public bool isResourcesPath;
-    /// <summary>
-    /// Unlike SceneGroupCfg, entries here default to staying in memory.
-    /// </summary>
     public string abname;
     public string type;
     /// <summary>
