@@ -17,10 +17,10 @@ public class initialize : MonoBehaviour
         EventDispatcher.AddEventListener(Cmd.INIT_VERSION_FINISH, InitVersionFinish);
         
         //初始化OpenninStall智能安装
-        GameObject OpenInstall = new GameObject("OpenInstall");
-        OpenInstall.transform.SetParent(transform);
-        OpenInstall.AddComponent<OpenninStallMgr>();
-        OpenInstall.AddComponent<io.openinstall.unity.OpenInstall>();
+        GameObject openInstall = new GameObject("OpenInstall");
+        openInstall.transform.SetParent(transform);
+        openInstall.AddComponent<OpenninStallMgr>();
+        openInstall.AddComponent<io.openinstall.unity.OpenInstall>();
         
         
         //初始化webview
@@ -35,9 +35,9 @@ public class initialize : MonoBehaviour
 
 
         //初始化UpdateMgr启动器
-        GameObject UpdateMgr = new GameObject("UpdateMgr");
-        UpdateMgr.transform.SetParent(transform);
-        UpdateMgr.AddComponent<UpdateMgr>();
+        GameObject updateMgr = new GameObject("UpdateMgr");
+        updateMgr.transform.SetParent(transform);
+        updateMgr.AddComponent<UpdateMgr>();
 
         //初始化SceneMgr
         transform.Find("SceneRoot").gameObject.AddComponent<SceneMgr>();
