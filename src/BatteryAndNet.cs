@@ -52,8 +52,7 @@ public class BatteryAndNet : MonoBehaviour
         if (PingUpdateTime >= 2f)
         {
             CheckNet();
-            // delayTime is never assigned, so it stays 0 and the displayed ping
-            // is always 20ms.
+            // delayTime is never assigned, so it stays 0 and the displayed ping is always 20ms.
             ChangePingVal(delayTime);
             PingUpdateTime = 0f;
         }
